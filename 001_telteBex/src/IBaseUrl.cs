@@ -1,0 +1,4 @@
+public interface IBaseUrl
+{
+    string Get();
+}

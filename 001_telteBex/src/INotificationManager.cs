@@ -1,0 +1,11 @@
+using System;
+
+public interface INotificationManager
+{
+    event EventHandler NotificationReceived;
+
+    void Initialize();
+
+    void SendNotification(string title, string message, DateTime? notifyTime = null);
+    void ReceiveNotification(string title, string message);
+}

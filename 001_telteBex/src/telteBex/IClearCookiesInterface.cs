@@ -1,0 +1,8 @@
+namespace telteBex
+{
+    public interface IClearCookiesInterface
+    {
+        void ClearAllCookies();
+        void ClearAllDatas();
+    }
+}

@@ -1,0 +1,9 @@
+namespace telteBex
+{
+    public interface IStatusBarStyleManager
+    {
+        void SetLightTheme();
+
+        void SetDarkTheme();
+    }
+}

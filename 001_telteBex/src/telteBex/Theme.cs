@@ -1,0 +1,8 @@
+namespace telteBex
+{
+    public enum Theme
+    {
+        Light = 0,
+        Dark = 1,
+    }
+}
