@@ -1,3 +1,4 @@
+using telteBex;
 using Xamarin.Forms;
 
 public class GameUserModel : BaseModel

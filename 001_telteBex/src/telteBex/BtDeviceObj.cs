@@ -40,7 +40,7 @@ namespace telteBex
         {
             // Input is read as dash-separated pairs. Only a four-part value has its last part
             // read; anything else is treated as "00".
-            var stack = bytes.Split("-");
+            var stack = bytes.Split('-');
             var lastByte = stack.Length == 4 ? stack[3] : "00";
 
             // Both prefixes share one button table, where the last part alone picks the function.

@@ -52,7 +52,7 @@ namespace telteBex
 
         public static string shareUrl = "https://app.example/";
 
-        public static string API_URL = "https://ws.app.example/";
+        public static string API_URL = Environment.GetEnvironmentVariable("TELTEBEX_API_URL") ?? "https://ws.app.example/";
 
         public static string API_URL_DEBUG = "http://debug.example:8090/";
 

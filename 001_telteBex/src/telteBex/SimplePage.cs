@@ -251,7 +251,7 @@ namespace telteBex
         }
         public async void navTo(string _params, Boolean _isModal = false, Boolean _isAnim = true, Boolean _addNav = false)
         {
-            string[] spl = _params.Split("|");
+            string[] spl = _params.Split('|');
             string _pagename = _params;
             string[] strs = new string[] { };
             if (spl != null && spl.Length > 1)

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using telteBex.prinetra;
 
 namespace telteBex.components
 {

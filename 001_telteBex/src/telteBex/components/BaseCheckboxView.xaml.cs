@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using telteBex.prinetra;
 
 namespace telteBex.components
 {

@@ -4,6 +4,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using telteBex.theme;
+using AppTheme = telteBex.theme.AppTheme;
 
 namespace telteBex.components
 {

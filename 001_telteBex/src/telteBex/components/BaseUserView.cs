@@ -1,5 +1,3 @@
-using telteBex.resources.lng;
-using telteBex.steps;
 using DLToolkit.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using telteBex.models;
 using System;
 using System.Collections.Generic;
-using telteBex.Bases;
 
 namespace telteBex.components
 {
