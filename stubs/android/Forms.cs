@@ -1,0 +1,128 @@
+// Stand-in for Xamarin.Forms.Platform.Android's start-up (Forms.Init): installs a headless
+// Device.PlatformServices on the device's UI looper, with Device.Info for a phone screen, idiom
+// Phone, RuntimePlatform Android, and the system resources Application wants.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Xamarin.Forms
+{
+    public static class Forms
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static Context Context { get; private set; }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Context = activity;
+            Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new AndroidDeviceInfo();
+            typeof(Device).GetProperty(nameof(Device.Idiom)).SetValue(null, TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
+            IsInitialized = true;
+        }
+    }
+
+    class AndroidDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override double ScalingFactor => 3;
+    }
+
+    class AndroidSystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    class AndroidTicker : Ticker
+    {
+        bool enabled;
+
+        protected override void EnableTimer()
+        {
+            enabled = true;
+            Tick();
+        }
+
+        protected override void DisableTimer() => enabled = false;
+
+        void Tick()
+        {
+            if (!enabled) return;
+            SendSignals();
+            Looper.MainLooper.PostDelayed(Tick, TimeSpan.FromMilliseconds(16));
+        }
+    }
+
+    class AndroidPlatformServices : IPlatformServices
+    {
+        static readonly Dictionary<NamedSize, double> sizes = new Dictionary<NamedSize, double>
+        {
+            { NamedSize.Default, 14 }, { NamedSize.Micro, 10 }, { NamedSize.Small, 14 }, { NamedSize.Medium, 17 },
+            { NamedSize.Large, 22 }, { NamedSize.Body, 16 }, { NamedSize.Header, 96 }, { NamedSize.Title, 24 },
+            { NamedSize.Subtitle, 16 }, { NamedSize.Caption, 12 }
+        };
+
+        public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
+
+        public OSAppTheme RequestedTheme =>
+            (Context.DeviceResources.Configuration.UiMode & UiMode.NightMask) == UiMode.NightYes ? OSAppTheme.Dark : OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action) => Looper.MainLooper.Post(action);
+
+        public Ticker CreateTicker() => new AndroidTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => sizes[size];
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri);
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the device stand-in");
+
+        public void OpenUriAction(Uri uri) => Platform.Android.Platform.Opened.Add(uri.ToString());
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            void Run()
+            {
+                if (callback()) Looper.MainLooper.PostDelayed(Run, interval);
+            }
+            Looper.MainLooper.PostDelayed(Run, interval);
+        }
+
+        public void QuitApplication() => Platform.Android.Platform.Quit = true;
+
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
+            new SizeRequest(new Size(Math.Min(widthConstraint, 360), 40));
+    }
+}
