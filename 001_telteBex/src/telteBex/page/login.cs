@@ -11,7 +11,7 @@ namespace telteBex.page
         public login(bool _isModal = false, bool _showMailForm = false)
         {
             isModalPage = _isModal;
-            initPageView("loginstart", null, "base");
+            initPageView("loginstart", LangApp.l("Login"), "base");
             setBarNav(false);
             if (_showMailForm)
             {
