@@ -123,6 +123,7 @@ namespace Android.OS
         {
             var end = DateTime.UtcNow + max;
             int quiet = 0;
+            AfterEach?.Invoke();
             while (DateTime.UtcNow < end && quiet < 3)
             {
                 if (RunOne()) { quiet = 0; continue; }
@@ -135,6 +136,7 @@ namespace Android.OS
         public void RunFor(TimeSpan time)
         {
             var end = DateTime.UtcNow + time;
+            AfterEach?.Invoke();
             while (DateTime.UtcNow < end)
             {
                 if (!RunOne()) wake.WaitOne(10);

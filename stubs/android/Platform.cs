@@ -173,6 +173,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly Dictionary<Element, IVisualElementRenderer> renderers = new Dictionary<Element, IVisualElementRenderer>();
         static List<Page> shown = new List<Page>();
         static Dictionary<Type, Type> exported;
+        static readonly object subscriber = new object();
 
         public static Application Application { get; private set; }
 
@@ -191,17 +192,21 @@ namespace Xamarin.Forms.Platform.Android
         {
             Context = context;
             Application = application;
+            shown = new List<Page>();
+            Prompts.Clear();
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName);
             Looper.MainLooper.WaitsForUser = () => Prompts.Count > 0;
             Looper.MainLooper.AfterEach -= Refresh;
             Looper.MainLooper.AfterEach += Refresh;
-            MessagingCenter.Subscribe<Page, AlertArguments>(application, Page.AlertSignalName, (page, args) =>
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) =>
             {
                 var buttons = new List<string>();
                 if (args.Accept != null) buttons.Add(args.Accept);
                 if (args.Cancel != null) buttons.Add(args.Cancel);
                 Prompts.Add(new Prompt { Title = args.Title, Message = args.Message, Buttons = buttons, Answer = b => args.SetResult(b == args.Accept) });
             });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(application, Page.ActionSheetSignalName, (page, args) =>
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) =>
             {
                 var buttons = new List<string>();
                 if (args.Destruction != null) buttons.Add(args.Destruction);

@@ -270,6 +270,7 @@ namespace TelteBexDevice
             var log = new StreamWriter(Path.Combine(Path.GetTempPath(), "telteBex-device.log"), true) { AutoFlush = true };
             Console.SetOut(log);
             Console.SetError(log);
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(log));
             var phone = new Phone(screenOut);
             phone.Start();
             phone.Print();
