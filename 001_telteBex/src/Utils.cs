@@ -27,18 +27,29 @@ public static class Utils
         Debug.WriteLine(tag + " " + value);
     }
 
+    /// <summary>
+    /// Logs a value readably: dictionaries and lists entry by entry, anything else as its text.
+    /// </summary>
     public static void print_r(string tag, object value, string sep = "")
     {
-        string text;
-        try
+        log(tag + sep, dump(value, 0));
+    }
+
+    static string dump(object value, int depth)
+    {
+        switch (value)
         {
-            text = JsonConvert.SerializeObject(value, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, MaxDepth = 4 });
+            case null:
+                return "null";
+            case string text:
+                return text;
+            case System.Collections.IDictionary dict when depth < 4:
+                return "{" + string.Join(", ", dict.Keys.Cast<object>().Select(k => k + ": " + dump(dict[k], depth + 1))) + "}";
+            case System.Collections.IEnumerable list when depth < 4:
+                return "[" + string.Join(", ", list.Cast<object>().Select(v => dump(v, depth + 1))) + "]";
+            default:
+                return value.ToString();
         }
-        catch (Exception)
-        {
-            text = value?.ToString();
-        }
-        log(tag + sep, text);
     }
 
     /// <summary>

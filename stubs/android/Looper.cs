@@ -4,7 +4,7 @@
 // (unless the app waits for the user), and no HTTP request is in flight.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace Android.OS
@@ -17,7 +17,6 @@ namespace Android.OS
         readonly List<(DateTime due, Action action)> timers = new List<(DateTime, Action)>();
         readonly AutoResetEvent wake = new AutoResetEvent(false);
         int pendingOperations;
-        static int requestsInFlight;
 
         /// <summary>Runs after each item, on the UI thread (the platform refreshes the screen there).</summary>
         public event Action AfterEach;
@@ -27,18 +26,7 @@ namespace Android.OS
 
         public Thread Thread { get; private set; }
 
-        static Looper()
-        {
-            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
-            {
-                if (listener.Name != "HttpHandlerDiagnosticListener") return;
-                listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
-                {
-                    if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref requestsInFlight);
-                    if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref requestsInFlight);
-                }), (name, a, b) => name.StartsWith("System.Net.Http.HttpRequestOut"));
-            }));
-        }
+        static readonly HttpRequests requests = new HttpRequests();
 
         /// <summary>Makes the calling thread the UI thread.</summary>
         public void Prepare()
@@ -115,7 +103,7 @@ namespace Android.OS
             {
                 if (queue.Count > 0) return true;
             }
-            return Volatile.Read(ref requestsInFlight) > 0 || (Volatile.Read(ref pendingOperations) > 0 && !WaitsForUser());
+            return requests.InFlight > 0 || (Volatile.Read(ref pendingOperations) > 0 && !WaitsForUser());
         }
 
         /// <summary>Runs queued work until the app is idle, or until the time is up.</summary>
@@ -143,20 +131,23 @@ namespace Android.OS
             }
         }
 
-        class Observer<T> : IObserver<T>
+        /// <summary>Counts the HTTP requests in flight, from their start until their reply is read.</summary>
+        class HttpRequests : EventListener
         {
-            readonly Action<T> next;
+            int inFlight;
 
-            public Observer(Action<T> next)
+            public int InFlight => Volatile.Read(ref inFlight);
+
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                this.next = next;
+                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
             }
 
-            public void OnCompleted() { }
-
-            public void OnError(Exception error) { }
-
-            public void OnNext(T value) => next(value);
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventName == "RequestStart") Interlocked.Increment(ref inFlight);
+                if (e.EventName == "RequestStop") Interlocked.Decrement(ref inFlight);
+            }
         }
     }
 }

@@ -251,7 +251,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
             {
-                visual.IsPlatformEnabled = true;
                 if (!renderers.ContainsKey(element))
                 {
                     var rendererType = RendererFor(element.GetType());

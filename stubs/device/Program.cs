@@ -82,12 +82,8 @@ namespace TelteBexDevice
             if (verb == "quit") return false;
             try
             {
-                if (verb == "wait")
-                {
-                    Looper.MainLooper.RunFor(TimeSpan.FromMilliseconds(int.Parse(rest)));
-                    return true;
-                }
-                Do(verb, rest);
+                if (verb == "wait") Looper.MainLooper.RunFor(TimeSpan.FromMilliseconds(int.Parse(rest)));
+                else Do(verb, rest);
             }
             catch (Exception e)
             {
