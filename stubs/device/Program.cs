@@ -93,7 +93,7 @@ namespace TelteBexDevice
             return !Platform.Quit;
         }
 
-        Target Find(string which)
+        Target Find(string which, Func<Element, bool> accepts = null)
         {
             screen = screen ?? Screen.Render();
             if (which.StartsWith("#") && int.TryParse(which.Substring(1), out int n))
@@ -101,8 +101,9 @@ namespace TelteBexDevice
                 if (n < 1 || n > screen.Targets.Count) throw new ArgumentException("no " + which + " on the screen");
                 return screen.Targets[n - 1];
             }
-            return screen.Targets.FirstOrDefault(t => string.Equals(t.Text, which, StringComparison.OrdinalIgnoreCase))
-                ?? screen.Targets.FirstOrDefault(t => t.Text != null && t.Text.IndexOf(which, StringComparison.OrdinalIgnoreCase) >= 0)
+            var targets = screen.Targets.Where(t => accepts == null || accepts(t.Element)).ToList();
+            return targets.FirstOrDefault(t => string.Equals(t.Text, which, StringComparison.OrdinalIgnoreCase))
+                ?? targets.FirstOrDefault(t => t.Text != null && t.Text.IndexOf(which, StringComparison.OrdinalIgnoreCase) >= 0)
                 ?? throw new ArgumentException("nothing called \"" + which + "\" on the screen");
         }
 
@@ -129,7 +130,7 @@ namespace TelteBexDevice
                 case "type":
                     {
                         var (which, value) = Split(rest);
-                        var target = Find(which).Element;
+                        var target = Find(which, e => e is InputView).Element;
                         if (target is InputView input) input.Text = value;
                         else throw new ArgumentException(which + " is not a text field");
                         if (target is Entry entry) entry.SendCompleted();
@@ -141,7 +142,7 @@ namespace TelteBexDevice
                 case "pick":
                     {
                         var (which, item) = Split(rest);
-                        var picker = (Picker)Find(which).Element;
+                        var picker = (Picker)Find(which, e => e is Picker).Element;
                         var index = picker.Items.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
                         if (index < 0) throw new ArgumentException("no item \"" + item + "\"");
                         picker.SelectedIndex = index;
@@ -150,7 +151,7 @@ namespace TelteBexDevice
                 case "date":
                     {
                         var (which, value) = Split(rest);
-                        ((DatePicker)Find(which).Element).Date = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                        ((DatePicker)Find(which, e => e is DatePicker).Element).Date = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
                         break;
                     }
                 case "row":
