@@ -242,9 +242,9 @@ namespace Xamarin.Forms.Platform.Android
             var gone = shown.Skip(same).ToList();
             shown = now;
             foreach (var page in now) page.IsPlatformEnabled = true;
+            if (now.Count > 0) Attach(now[now.Count - 1]);
             if (gone.Count > 0) gone[0].SendDisappearing();
             if (same < now.Count) now[same].SendAppearing();
-            if (now.Count > 0) Attach(now[now.Count - 1]);
         }
 
         static void Attach(Element element)

@@ -292,6 +292,20 @@ namespace telteBex
             return null;
         }
 
+        public void WebViewPage_alertObjC(Dictionary<string, object> _args)
+        {
+            string paramsStr = (string)_args["params"];
+            string[] texts = paramsStr.Split(',');
+            if (texts.Length == 2)
+            {
+                Utils.viewAlert(this, texts[0], texts[1]);
+            }
+            else
+            {
+                Utils.viewAlert(this, paramsStr, "");
+            }
+        }
+
         public void WebViewPage_switchAction(Dictionary<string, object> _args)
         {
             Utils.print_r("WebViewPage_switchAction::", _args);
