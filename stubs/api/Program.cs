@@ -121,7 +121,16 @@ static async Task<Dictionary<string, string>> Fields(HttpRequest request)
     var fields = new Dictionary<string, string>();
     if (request.HasFormContentType)
     {
-        var form = await request.ReadFormAsync();
+        IFormCollection form;
+        try
+        {
+            form = await request.ReadFormAsync();
+        }
+        catch (Exception e) when (e is IOException || e is InvalidDataException)
+        {
+            // A multipart body with no part at all, as the app sends when a route has no fields.
+            return fields;
+        }
         foreach (var field in form) fields[field.Key] = field.Value.ToString();
         if (fields.TryGetValue("__ContentJson", out var contentJson)) fields["json"] = contentJson;
     }
