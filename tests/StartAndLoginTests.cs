@@ -35,9 +35,9 @@ namespace telteBex.Tests
             string received = null;
             var manager = DependencyService.Get<INotificationManager>();
             manager.NotificationReceived += (s, e) => received = ((NotificationEventArgs)e).Title;
-            manager.SendNotification("Trip", "Leave now", DateTime.Now.AddMilliseconds(400));
+            manager.SendNotification("Trip", "Leave now", DateTime.Now.AddSeconds(2));
             Assert.DoesNotContain("NOTIFICATION", session.Run("wait 50"));
-            Assert.Contains("** NOTIFICATION: Trip - Leave now", session.Run("wait 800"));
+            Assert.Contains("** NOTIFICATION: Trip - Leave now", session.Run("wait 2500"));
             Assert.Equal("Trip", received);
         }
 

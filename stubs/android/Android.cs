@@ -141,6 +141,7 @@ namespace Android.App
 
     public class Activity : Context
     {
+        /// <summary>Where an activity sets itself up; Android's own has no work to do here.</summary>
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }

@@ -34,7 +34,9 @@ namespace TelteBexDevice
             if (pages.Count > 0)
             {
                 var page = pages[pages.Count - 1];
-                screen.text.AppendLine("==== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ====");
+                var background = (page as ContentPage)?.Content?.BackgroundColor ?? Color.Default;
+                var shade = background.IsDefault || background.A == 0 ? "" : string.Format(" [background #{0:X2}{1:X2}{2:X2}]", (int)(background.R * 255), (int)(background.G * 255), (int)(background.B * 255));
+                screen.text.AppendLine("==== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ====" + shade);
                 screen.Walk(page, false);
             }
             return screen;

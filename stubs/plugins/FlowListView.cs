@@ -36,7 +36,10 @@ namespace DLToolkit.Forms.Controls
     {
         IEnumerable flowItemsSource;
 
-        public static void Init() { }
+        /// <summary>The real one registers its renderers; this one draws through ListView and needs none.</summary>
+        public static void Init()
+        {
+        }
 
         public FlowListView()
         {
