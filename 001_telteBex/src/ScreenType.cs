@@ -1,13 +1,14 @@
 using Xamarin.Forms;
 
 /// <summary>
-/// Size of the screen in device-independent units, and the height of a page header.
+/// Size of the screen in device-independent units, as the platform reports it, and the height of a
+/// page header.
 /// </summary>
 class ScreenType
 {
-    public static float SCREEN_WIDTH = 360;
+    public static float SCREEN_WIDTH = (float)Device.Info.ScaledScreenSize.Width;
 
-    public static float SCREEN_HEIGHT = 640;
+    public static float SCREEN_HEIGHT = (float)Device.Info.ScaledScreenSize.Height;
 
     public static float SCREEN_HEADER = 60;
 }
