@@ -39,8 +39,6 @@ namespace Android.OS
         public void PutString(string key, string value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var value) ? value : null;
-
-        public bool IsEmpty => values.Count == 0;
     }
 }
 
@@ -170,10 +168,8 @@ namespace Android.App
             this.intent = intent;
         }
 
-        public int RequestCode { get; private set; }
-
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new PendingIntent(context, intent) { RequestCode = requestCode };
+            new PendingIntent(context, intent);
 
         public void Send() => context.SendBroadcast(intent);
     }

@@ -80,9 +80,9 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e) => ElementChanged?.Invoke(this, e);
 
+        /// <summary>Where a renderer follows its element's changes; the device redraws the whole screen itself.</summary>
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == VisualElement.IsVisibleProperty.PropertyName) Platform.Changed = true;
         }
 
         protected void SetNativeControl(TNativeView control) => Control = control;
@@ -185,9 +185,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static bool Quit;
 
-        /// <summary>Set when what is shown may have changed.</summary>
-        public static bool Changed;
-
         public static void Start(Context context, Application application)
         {
             Context = context;
@@ -238,7 +235,6 @@ namespace Xamarin.Forms.Platform.Android
             var now = ShownPages();
             int same = 0;
             while (same < now.Count && same < shown.Count && now[same] == shown[same]) same++;
-            if (same < shown.Count || same < now.Count) Changed = true;
             var gone = shown.Skip(same).ToList();
             shown = now;
             foreach (var page in now) page.IsPlatformEnabled = true;
