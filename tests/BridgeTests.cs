@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using telteBex.page;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -64,6 +65,34 @@ namespace telteBex.Tests
             Assert.False(view.loadPop.isLoading());
             Assert.DoesNotContain("!!", session.Run("web eval callObjC('saveDataObjC', '{not json')"));
             Assert.DoesNotContain("!!", session.Run("web eval callObjC('webServiceObjC', '{not json')"));
+            Assert.Equal("2", view.jsonTodictionary("headers", JArray.Parse("[{'X-Trip':'1'},{'X-Day':'2'}]"))["X-Day"]);
+        }
+
+        [Fact]
+        public void ARemotePageCannotReachTheBridge()
+        {
+            var session = new Session();
+            session.Run("tap ACCEDI TRAMITE FACEBOOK");
+            var remote = ((SimplePage)Platform.ShownPages().Last()).vp.baseWebView;
+            var navigation = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "call-obj-c:saveDataObjC?" + System.Uri.EscapeDataString("{key:'taken', value:'x'}"));
+            ((IWebViewController)remote.webView).SendNavigating(navigation);
+            Assert.True(navigation.Cancel);
+            Assert.Null(Utils.loadData("taken"));
+        }
+
+        [Fact]
+        public void TheWebRendererTakesTheBridgeFromThePageItLeaves()
+        {
+            new Session();
+            var renderer = new telteBex.Droid.HybridWebViewRenderer(Platform.Context);
+            var left = new HybridWebView();
+            var calls = 0;
+            left.RegisterAction(data => calls++);
+            renderer.SetElement(left);
+            renderer.SetElement(new HybridWebView());
+            left.InvokeAction("call-obj-c:debugObjC?x");
+            Assert.Equal(0, calls);
+            renderer.SetElement(null);
         }
 
         [Fact]

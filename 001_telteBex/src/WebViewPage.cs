@@ -463,7 +463,7 @@ public class WebViewPage
     Dictionary<string, Object> objectDict = new Dictionary<string, Object>();
     if (param != null)
     {
-            foreach (JToken jItem in param)
+            foreach (JToken jItem in param.Children<JObject>().Properties())
             {
                 var jProperty = (JProperty)(object)jItem;
                 JToken jToken = jProperty.Value;
@@ -848,7 +848,7 @@ public class WebViewPage
                         return onRequestLocalHost(view, url);
             }
             if (subs.Equals(SCHEMA_CALL_OBJ_C) || callobj){
-                if (onRequestCallObjectiveC(view, url)){return true;}
+                return onRequestCallObjectiveC(view, url);
             }
             return true;
     }
@@ -878,6 +878,9 @@ public class WebViewPage
   public virtual bool onRequestCallObjectiveC(Object view, string url)
   {
     log("onRequestCallObjectiveC ", url);
+    // Only the app's own pages reach the bridge: a remote page's call is dropped and its
+    // navigation cancelled.
+    if (!isLocal) { return false; }
 
         detectAndPerformSelectorFromJavascript(url);
 

@@ -30,7 +30,7 @@ namespace telteBex.Droid
                 // The bridge is detached from the old page before the renderer moves to the new
                 // element.
                 Control.RemoveJavascriptInterface("jsBridge");
-                ((HybridWebView)Element).Cleanup();
+                ((HybridWebView)e.OldElement).Cleanup();
             }
             if (e.NewElement != null)
             {
@@ -61,7 +61,9 @@ namespace telteBex.Droid
                         MediaUtils.log("webView.EvaluateJavascript", js);
                         var reset = new ManualResetEvent(false);
                         string response = string.Empty;
-                        Control?.EvaluateJavascript(js, new JavascriptCallback(r =>
+                        // With the native view gone no callback would come, so nothing is waited for.
+                        if (Control == null) return response;
+                        Control.EvaluateJavascript(js, new JavascriptCallback(r =>
                         {
                             response = r;
                             reset.Set();
