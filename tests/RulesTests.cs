@@ -1,7 +1,18 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Plugin.Settings;
 using telteBex;
+using telteBex.components;
+using Xamarin.Forms;
 using Xunit;
 
 namespace telteBex.Tests
@@ -163,6 +174,11 @@ namespace telteBex.Tests
             Assert.Null(WServiceApp.getResultObjLoginAuth(error));
             Assert.True(WServiceApp.isSuccess(JObject.Parse("{\"success\":true}")));
             Assert.Equal(1, WServiceApp.getResultListPage(error));
+
+            Assert.Equal("7", ((Dictionary<string, object>)WServiceApp.getResultInfo(ok)["loginAuth"])["id"]);
+            Assert.Equal(new List<object> { "1", "2" }, WServiceApp.getResultList(JObject.Parse("{\"result\":[1,2]}"), "items"));
+            Assert.True(WServiceApp.isAuthError(JObject.Parse("{\"error\":401}")));
+            Assert.False(WServiceApp.isAuthError(error));
         }
     }
 
@@ -195,6 +211,7 @@ namespace telteBex.Tests
             Assert.Equal("Caffè", news.title);
             Assert.Equal("A - B", news.category);
             Assert.Equal("Site", news.label2);
+            Assert.Equal("9", news.category2);
             Assert.Equal("2024-01-01", news.label);
 
             var notice = (NoticeModel)new NoticeModel().buildData(new Dictionary<string, object> { { "message", "Hi" }, { "data", "{\"a\":1}" }, { "opt", "not a bool" } });
@@ -212,6 +229,243 @@ namespace telteBex.Tests
             Assert.Equal("image.png", game.icon2);
             Assert.True(game.opt2);
             Assert.False(game.opt3);
+        }
+
+        [Fact]
+        public void NullRecordValuesLeaveTheModelsBuilt()
+        {
+            var news = (NewsModel)new NewsModel().buildData(new Dictionary<string, object> { { "title", "Trip" }, { "description", null } });
+            Assert.Equal("Trip", news.title);
+
+            var game = (GameModel)new GameModel().buildData(new Dictionary<string, object>
+            {
+                { "name", "Room" }, { "created", null },
+                { "roomitem", new List<object> { new Dictionary<string, object> { { "user", new Dictionary<string, object> { { "avatar", null } } } } } }
+            });
+            Assert.Equal("image.png", game.icon);
+            Assert.True(game.opt);
+
+            var player = (GameUserModel)new GameUserModel().buildData(new Dictionary<string, object> { { "name", "Mario" }, { "avatar", null }, { "lastname", "Rossi" } });
+            Assert.Equal("Mario Rossi", player.title);
+            Assert.Equal("image.png", player.icon);
+        }
+
+        [Fact]
+        public void ChatNameShortensTheLastNameWhenThereIsOne()
+        {
+            var login = new LoginApp();
+            login.setUser(new Dictionary<string, object> { { "name", "Mario" }, { "lastname", "Rossi" } });
+            Assert.Equal("Mario R.", login.getChatUserFullName());
+            login.setUser(new Dictionary<string, object> { { "name", "Mario" }, { "lastname", "" } });
+            Assert.Equal("Mario", login.getChatUserFullName());
+            login.setUser(new Dictionary<string, object> { { "name", "Mario" } });
+            Assert.Equal("Mario", login.getChatUserFullName());
+        }
+    }
+
+    public class WebServiceRequestTests
+    {
+        /// <summary>The callbacks a web service answer calls, by name.</summary>
+        class Replies
+        {
+            public readonly TaskCompletionSource<string> Answer = new TaskCompletionSource<string>();
+
+            void ok(Dictionary<string, object> dict, Dictionary<string, object> info) => Answer.TrySetResult("ok " + dict["data"]);
+
+            void failed(Dictionary<string, object> dict, Dictionary<string, object> info) => Answer.TrySetResult("failed " + dict["data"]);
+        }
+
+        static WebServiceObject Services(string host, Dictionary<string, object> headers = null)
+        {
+            var services = new WebServiceObject(host, headers);
+            services.addService("echo", new Dictionary<string, object> { { "path", "echo" }, { "method", "POST" }, { "post", new Dictionary<string, object>() } });
+            return services;
+        }
+
+        /// <summary>Runs a call against a server on this machine and hands back the request it received.</summary>
+        static (HttpListenerRequest request, string body) Received(Action<WebService, string> call)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var next = listener.GetContextAsync();
+            var replies = new Replies();
+            call(new WebService(replies), url);
+            Assert.True(next.Wait(10000), "no request arrived");
+            var context = next.Result;
+            var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            var answer = Encoding.UTF8.GetBytes("{\"result\":{\"success\":true}}");
+            context.Response.OutputStream.Write(answer, 0, answer.Length);
+            context.Response.Close();
+            Assert.True(replies.Answer.Task.Wait(10000));
+            Assert.StartsWith("ok ", replies.Answer.Task.Result);
+            return (context.Request, body);
+        }
+
+        [Fact]
+        public void JsonAndFileContentAreSentAsTheBody()
+        {
+            var json = Received((ws, url) => ws.doWebServiceJsonContent("echo", "{\"trip\":1}", Services(url), "ok", "failed"));
+            Assert.StartsWith("application/json", json.request.ContentType);
+            Assert.Equal("{\"trip\":1}", json.body);
+
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "photo bytes");
+            Assert.Equal("photo bytes", Received((ws, url) => ws.doWebServiceFileContent("echo", file, Services(url), "ok", "failed")).body);
+        }
+
+        [Fact]
+        public void TheCallersHeadersTravelWithTheServices()
+        {
+            Utils.saveData("webObjService_Headers", new Dictionary<string, object> { { "SAF-PWA-ID", "3" } });
+            var app = new Dictionary<string, object> { { "SAF-PWA-ID", "1" } };
+            var single = Received((ws, url) => ws.doWebServiceObjC("echo", JObject.Parse("{headers:{'X-Trip':'1'}}"), Services(url, app), "ok", "failed")).request;
+            Assert.Equal("1", single.Headers["X-Trip"]);
+            Assert.Equal("1", single.Headers["SAF-PWA-ID"]);
+            Assert.Equal("2", Received((ws, url) => ws.doWebServiceObjC("echo", JObject.Parse("{headers:[{'X-Day':'2'}]}"), Services(url), "ok", "failed")).request.Headers["X-Day"]);
+        }
+
+        [Fact]
+        public void AServiceKeepsItsOwnHeadersWhileTheOthersFollowTheCurrentOnes()
+        {
+            var services = new WebServiceObject("http://127.0.0.1/");
+            services.addService("upload", new Dictionary<string, object> { { "path", "up" }, { "headers", new Dictionary<string, object> { { "X-Upload", "yes" } } } });
+            services.addService("exec", new Dictionary<string, object> { { "path", "exec" } });
+            services.setHeader(new Dictionary<string, object> { { "SAF-PWA-ID", "7" } }, false);
+            Assert.Equal("7", ((Dictionary<string, object>)services.getService("exec")["headers"])["SAF-PWA-ID"]);
+            Assert.Equal("yes", ((Dictionary<string, object>)services.getService("upload")["headers"])["X-Upload"]);
+        }
+
+        [Fact]
+        public void ABadAddressAnswersTheErrorCallback()
+        {
+            var replies = new Replies();
+            new WebService(replies).doWebServiceObjC("echo", new JObject(), Services("no host here/"), "ok", "failed");
+            Assert.True(replies.Answer.Task.Wait(10000));
+            Assert.StartsWith("failed ", replies.Answer.Task.Result);
+        }
+    }
+
+    /// <summary>The form and list components, built as the pages build them, on the running app.</summary>
+    [Collection("app")]
+    public class ComponentTests
+    {
+        public ComponentTests()
+        {
+            new Session();
+        }
+
+        public class ListEnd
+        {
+            public int Ends;
+
+            public void BaseFlowListView_OnListViewFlowItemsEnd(Dictionary<string, object> args) => Ends++;
+        }
+
+        [Fact]
+        public void RequiredCheckboxesMustBeTicked()
+        {
+            var box = new BaseCheckboxView();
+            box.buildData(new Dictionary<string, object> { { "IsRequired", true } });
+            Assert.False(box.isValid());
+            box.setValue("1");
+            Assert.True(box.isValid());
+
+            var ticked = new BaseCheckboxView();
+            ticked.buildData(new Dictionary<string, object> { { "Checked", true } });
+            Assert.Equal("1", ticked.getText());
+
+            var button = new BaseButtonView();
+            button.buildData(new Dictionary<string, object> { { "IsCheckbox", true }, { "IsRequired", true } });
+            Assert.False(button.isValid());
+            button.OnSelected(null, EventArgs.Empty);
+            Assert.True(button.isValid());
+        }
+
+        [Fact]
+        public void PickersSelectTheItemOfTheirValue()
+        {
+            var picker = new BasePickerView();
+            picker.buildData(new Dictionary<string, object> { { "Value", "2" }, { "Items", new List<string> { "1|info", "2|ads" } } });
+            picker.setChangeIpt();
+            Assert.Equal("2", picker.getText());
+            picker.setValue("1");
+            Assert.Equal("1", picker.getText());
+
+            var time = new BasePickerView();
+            time.buildData(new Dictionary<string, object> { { "PickerType", "time" } });
+            time.setValue("10:30:00");
+            Assert.Equal("10:30:00", time.Text);
+        }
+
+        [Fact]
+        public void MultiChildFormsBuildEveryChildTheyCan()
+        {
+            var form = new BaseFormView();
+            form.setFormElement(new List<Dictionary<string, object>>
+            {
+                new Dictionary<string, object> { { "Component", "BaseCheckboxView" }, { "Key", "days" }, { "MultiChild", new List<Dictionary<string, object>> { new Dictionary<string, object> { { "Label", "Mon" } }, new Dictionary<string, object> { { "Label", "Tue" } } } } },
+                new Dictionary<string, object> { { "Component", "Unknown" }, { "Key", "other" }, { "MultiChild", new List<Dictionary<string, object>> { new Dictionary<string, object> { { "Value", "1" } } } } }
+            });
+            form.buildElemsAndForm();
+            Assert.Empty((List<object>)form.formValues()["days"]);
+        }
+
+        [Fact]
+        public void ListsShowTheirItemsAndReportChanges()
+        {
+            var list = new BaseListView();
+            list.buildData(new Dictionary<string, object> { { "Items", new List<object> { "a" } } });
+            var changes = 0;
+            ((INotifyCollectionChanged)((ITemplatedItemsView<Cell>)list._list).TemplatedItems).CollectionChanged += (s, e) => changes++;
+            list.addItem("b");
+            list.removeItem(0);
+            Assert.Equal(2, changes);
+
+            var end = new ListEnd();
+            var items = new List<object> { new BaseModel(), new BaseModel(), new BaseModel(), new BaseModel(), new BaseModel() };
+            var flow = new BaseFlowListView(end);
+            flow.buildData(new Dictionary<string, object> { { "Items", items }, { "Cell", typeof(ContentView) } });
+            Assert.NotNull(flow._listFlow.FlowColumnTemplate);
+            Assert.Equal(5, flow._listFlow.FlowItemsSource.Cast<object>().Count());
+            flow.addItem(new BaseModel());
+            Assert.Equal(6, flow._listFlow.FlowItemsSource.Cast<object>().Count());
+            var rows = ((IEnumerable)flow._listFlow.ItemsSource).Cast<object>().ToList();
+            flow._listFlow.SendCellAppearing(new ViewCell { BindingContext = rows[0] });
+            Assert.Equal(0, end.Ends);
+            flow._listFlow.SendCellAppearing(new ViewCell { BindingContext = rows[2] });
+            Assert.Equal(1, end.Ends);
+
+            var cleared = new BaseFlowListView(end);
+            cleared.setItems(new List<object> { new BaseModel() }, true);
+            Assert.Single(cleared._listFlow.FlowItemsSource.Cast<object>());
+        }
+
+        [Fact]
+        public void ElementsAreAddedToAnyPageLayout()
+        {
+            var page = new BasePageView();
+            page.setContentView(new List<Dictionary<string, object>>(), "FlexLayout");
+            page.addElement(new Dictionary<string, object> { { "Component", "BaseLabel" }, { "Key", "note" } });
+            Assert.Same(page.getElement("note"), ((Layout<View>)page.contentView).Children.Single());
+        }
+
+        [Fact]
+        public void AnAdBannerTakesItsUnitIdBoundOrChanged()
+        {
+            var banner = new AdMobView();
+            banner.SetBinding(AdMobView.AdUnitIdProperty, new Binding(".", source: "unit-1"));
+            Assert.Equal("unit-1", banner.AdUnitId);
+            var renderer = new telteBex.Droid.AdMobViewRenderer(Xamarin.Forms.Platform.Android.Platform.Context);
+            renderer.SetElement(banner);
+            Assert.Equal("unit-1", renderer.Control.AdUnitId);
+            banner.AdUnitId = "unit-2";
+            Assert.Equal("unit-2", renderer.Control.AdUnitId);
+            Assert.Equal(1, renderer.Control.RequestsLoaded);
         }
     }
 }

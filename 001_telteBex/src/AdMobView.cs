@@ -9,5 +9,9 @@ public class AdMobView : View
     public static readonly BindableProperty AdUnitIdProperty = BindableProperty.Create(
         nameof(AdUnitId), typeof(string), typeof(AdMobView), string.Empty);
 
-    public string AdUnitId;
+    public string AdUnitId
+    {
+        get => (string)GetValue(AdUnitIdProperty);
+        set => SetValue(AdUnitIdProperty, value);
+    }
 }

@@ -58,7 +58,7 @@ public class GameModel : BaseModel
                 roomitemsCount = roomitems.Count;
                 if (roomitemsCount > 0)
                 {
-                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[0])["user"])["avatar"].ToString();
+                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[0])["user"])["avatar"]?.ToString();
                     // An empty avatar falls back to the placeholder image.
                     icon = av != null && av != "" ? Define.getThumbUrl(av, 100, 100, 70): "image.png"; 
                     opt = true;
@@ -66,21 +66,21 @@ public class GameModel : BaseModel
                 
                 if (roomitemsCount > 1)
                 {
-                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[1])["user"])["avatar"].ToString();
+                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[1])["user"])["avatar"]?.ToString();
                     icon2 = av != null && av != "" ? Define.getThumbUrl(av , 100, 100, 70): "image.png"; 
                     opt2 = true;
                 }
                 
                 if (roomitemsCount > 2)
                 {
-                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[2])["user"])["avatar"].ToString();
+                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[2])["user"])["avatar"]?.ToString();
                     icon3 = av != null && av != "" ? Define.getThumbUrl(av , 100, 100, 70): "image.png";
                     opt3 = true;
                 }
                 
                 if (roomitemsCount > 3)
                 {
-                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[3])["user"])["avatar"].ToString();
+                    var av = ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)roomitems[3])["user"])["avatar"]?.ToString();
                     icon4 = av != null && av != "" ? Define.getThumbUrl(av , 100, 100, 70): "image.png";
                     opt4 = true;
                 }
@@ -101,6 +101,6 @@ public class GameModel : BaseModel
         
         // Keys not handled above return the value as a string, so matching properties receive
         // strings.
-        return _val.ToString();
+        return _val?.ToString();
     }
 }

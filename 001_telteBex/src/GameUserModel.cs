@@ -26,12 +26,12 @@ public class GameUserModel : BaseModel
             return title;
         }
 
-        if (_key == "avatar")
+        if (_key == "avatar" && _val != null)
         {
             icon = Define.getThumbUrl(_val.ToString() , 100, 100, 70);
             return title;
         }
         
-        return _val.ToString();
+        return _val?.ToString();
     }
 }

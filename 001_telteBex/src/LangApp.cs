@@ -19,7 +19,7 @@ public class LangApp
         {
             return lang[key];
         }
-        return key;
+        return def ?? key;
     }
 
     static public Dictionary<string, string> langDict(string iso)

@@ -125,7 +125,8 @@ public class LoginApp
     {
         if(this.user != null)
         {
-            return (userData()["name"]?.ToString() ?? "") + " " + (userData()["lastname"]?.ToString() ?? "").Substring(0, 1) + ".";
+            var lastname = userData().ContainsKey("lastname") ? userData()["lastname"]?.ToString() ?? "" : "";
+            return (userData()["name"]?.ToString() ?? "") + (lastname != "" ? " " + lastname.Substring(0, 1) + "." : "");
         }
         return "No-User";
     }

@@ -82,6 +82,8 @@ public class MediaUtils{
         object sender = null
     ){
         
+        await CrossMedia.Current.Initialize();
+        
         if( CrossMedia.Current.IsPickPhotoSupported == false){
             if(sender != null) Utils.viewAlert(sender , "Picker Photo", ":( Not available.");
             return null;
@@ -97,6 +99,8 @@ public class MediaUtils{
         object sender = null, 
         PickMediaOptions _ops =null
     ){
+        
+        await CrossMedia.Current.Initialize();
         
         if(await CheckPermissions(Permission.MediaLibrary) == false)
             return null;

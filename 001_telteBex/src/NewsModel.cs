@@ -63,6 +63,6 @@ public class NewsModel : BaseModel
             // label gets the raw text, and the returned string also fills the created property.
             label = (string) _val;
         }
-        return _val.ToString();
+        return _val?.ToString();
     }
 }

@@ -45,7 +45,7 @@ public class WServiceApp
     {
         if (_o["error"] != null)
         {
-            if ((int) _o["error"] == 403)
+            if ((int) _o["error"] == 401)
             {
                 return true;
             }
@@ -217,7 +217,7 @@ public class WServiceApp
             {
                 List<object> x = new List<object>();
 
-                if (_path != null && ((JObject) _o["result"])[_path] != null &&
+                if (_path != null && _o["result"] is JObject && ((JObject) _o["result"])[_path] != null &&
                     ((JObject) _o["result"])[_path].GetType() == typeof(JArray))
                 {
                     x = Utils.jsonToArray((JArray) ((JObject) _o["result"])[_path]);
@@ -307,7 +307,7 @@ public class WServiceApp
         {
             if (_o["info"] != null)
             {
-                Dictionary<string, Object> x = Utils.jsonToDictionary((JObject) _o["result"]);
+                Dictionary<string, Object> x = Utils.jsonToDictionary((JObject) _o["info"]);
                 if(x != null) return x;
             }
         }
@@ -457,8 +457,8 @@ public class WServiceApp
     }
     public static string getCatDictToString(Dictionary<string, Object> _caList, string _na = "name", string _se = ", ")
     {
-        // A single dictionary becomes a one-item list, so the result is just its "name" value, or
-        // "" if it has none.
-        return getCatListToString(new List<Object>(){_caList},"name", " - ");
+        // A single dictionary becomes a one-item list, so the result is just its _na value, or ""
+        // if it has none.
+        return getCatListToString(new List<Object>(){_caList},_na, " - ");
     }
 }

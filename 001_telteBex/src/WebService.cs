@@ -202,18 +202,18 @@ class WebService
 
     public async Task getRequestWithParam(string url, string sel, Dictionary<string, Object> selInfo, Dictionary<string, string> param, string met, Dictionary<string, string> headers, string selError = null)
     { 
-        Uri requestUri = new Uri(url);
-        string method = (met == null) ? METHOD_GET : met;
-        
-        HttpClient httpClient = new HttpClient();
-        var content = param == null ? "NULL" : param?.ToString() ?? "";
-        var headersC = headers == null ? "NULL" : headers.ToString() ?? ""; 
-
-        HttpResponseMessage httpPost = null;
-        Utils.log("WebService ", "getRequestWithParam \n Url: " + requestUri + " \n Method: " + method + " \n Post: " + content + " \n headers: " + headersC);
-        Utils.print_r("WebService.headers ", headers, " ");
         try
         {
+            Uri requestUri = new Uri(url);
+            string method = (met == null) ? METHOD_GET : met;
+        
+            using HttpClient httpClient = new HttpClient();
+            var content = param == null ? "NULL" : param?.ToString() ?? "";
+            var headersC = headers == null ? "NULL" : headers.ToString() ?? ""; 
+
+            HttpResponseMessage httpPost = null;
+            Utils.log("WebService ", "getRequestWithParam \n Url: " + requestUri + " \n Method: " + method + " \n Post: " + content + " \n headers: " + headersC);
+            Utils.print_r("WebService.headers ", headers, " ");
             if (method == METHOD_POST || method == METHOD_PUT || method == METHOD_DELETE || method== METHOD_PATCH )
             {
                
@@ -365,6 +365,7 @@ class WebService
             {
                 int codeStatus = (int)httpPost.StatusCode;
                 var httpResultContent = await httpPost.Content.ReadAsByteArrayAsync();
+                httpPost.Dispose();
                 string httpResult = Encoding.GetEncoding(ResultEncoding).GetString(httpResultContent, 0, httpResultContent.Length);
 
                 Utils.log("WebService.responseString SUCCESS (" + codeStatus + ")", httpResult);
@@ -484,7 +485,7 @@ class WebService
         string callBackWithError = "didErrorResultsOfWebService")
     {
         JObject param = new JObject();
-        param["__ContentJson"] = jsonContent;
+        param["post"] = new JObject { ["__ContentJson"] = jsonContent };
 
         doWebServiceObjC(
             name,
@@ -503,7 +504,7 @@ class WebService
     string callBackWithError = "didErrorResultsOfWebService")
     {
         JObject param = new JObject();
-        param["__File"] = fileContent;
+        param["post"] = new JObject { ["__File"] = fileContent };
 
         doWebServiceObjC(
             name,
@@ -585,7 +586,7 @@ class WebService
             }
         }
 
-        jsonTodictionary("headers", (JArray)param["headers"]);
+        Dictionary<string, Object> headersDi = jsonTodictionary("headers", param["headers"]);
         if (webObjService != null)
         {
             Dictionary<string, Object> wso = (Dictionary<string, Object>)webObjService.getWs(nameToVar);
@@ -604,6 +605,10 @@ class WebService
                 return;
             }
 
+            // The caller's headers are sent along with the service's, and win over them.
+            if (headersDi.Count > 0)
+                wso = new Dictionary<string, Object>(wso) { ["headers"] = Utils.MergeDictionary(headersDi, (Dictionary<string, Object>)wso["headers"]) };
+
             requestWebServiceObject(wso, 
                 (param["param"] != null) ? paramDi : null,
                 (param["post"] != null) ? postDi : null,
@@ -613,13 +618,14 @@ class WebService
         }
     }
 
-    public static Dictionary<string, object> jsonTodictionary(string name, JArray param)
+    public static Dictionary<string, object> jsonTodictionary(string name, JToken param)
     {
         Dictionary<string, Object> headersToParam = new Dictionary<string, Object>();
 
         if (param != null)
         {
-            foreach (JProperty item in param)
+            // An object's own properties, or those of each object in an array.
+            foreach (JProperty item in param is JObject ? param.Children<JProperty>() : param.Children<JObject>().Properties())
             {
                 string key = item.Name;
                 JToken valueToken = item.Value;

@@ -32,7 +32,7 @@ public class WebServiceObject
             Headers =  header != null ? header : new Dictionary<string, Object>();
             Settings = new Dictionary<string, Object>();
 
-            initHeader();
+            if (header == null) initHeader();
         }
     }
 
@@ -46,7 +46,7 @@ public class WebServiceObject
             Headers =  header != null ? header : new Dictionary<string, Object>();
             Settings = settings != null ? settings : new Dictionary<string, Object>();
 
-            initHeader();
+            if (header == null) initHeader();
         }
     
     }
@@ -63,6 +63,7 @@ public class WebServiceObject
                 addService.Add("host", serDictionary.ContainsKey("host") ? serDictionary["host"] : ((Host!=null)? Host : null) );
                 addService.Add("path", serDictionary.ContainsKey("path") ? serDictionary["path"] : "" );
                 addService.Add("headers", serDictionary.ContainsKey("headers") ? serDictionary["headers"] : ((Headers==null) ? new Dictionary<string, Object>(): Headers) );
+                addService.Add("ownHeaders", serDictionary.ContainsKey("headers"));
                 addService.Add("method", serDictionary.ContainsKey("method") ? serDictionary["method"] : "GET" );
                 addService.Add("param", serDictionary.ContainsKey("param") ? serDictionary["param"] : new Dictionary<string, Object>());
                 addService.Add("post", serDictionary.ContainsKey("post") ? serDictionary["post"] : new Dictionary<string, Object>());
@@ -101,7 +102,8 @@ public class WebServiceObject
                 
 
 
-                if (Headers != null && webservice != null)
+                // A service registered with headers of its own keeps them; the others follow Headers.
+                if (Headers != null && webservice != null && !(bool)webservice["ownHeaders"])
                     webservice["headers"] = Headers;
 
                 Utils.print_r("webObjService.getService:" + name, servicesDictionary[name], " ");

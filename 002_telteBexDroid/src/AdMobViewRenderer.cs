@@ -29,11 +29,11 @@ namespace telteBex.Droid
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            // Later AdUnitId changes are copied to the native view, but no new ad request is made
-            // here.
+            // The native view takes its ad unit id only once, so a later AdUnitId gets a new AdView,
+            // which requests an ad for it.
             if (e.PropertyName == "AdUnitId")
             {
-                Control.AdUnitId = Element.AdUnitId;
+                SetNativeControl(CreateAdView());
             }
         }
 

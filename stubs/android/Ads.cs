@@ -1,5 +1,7 @@
 // Stand-in for Google Mobile Ads (Android.Gms.Ads), an ad service: not rebuilt. The banner keeps
-// its size and unit id and counts the requests it is asked to load; no ad is ever served.
+// its size and unit id (which, as on the device, can be set only once) and counts the requests it
+// is asked to load; no ad is ever served.
+using System;
 using Android.Content;
 
 namespace Android.Gms.Ads
@@ -25,7 +27,13 @@ namespace Android.Gms.Ads
 
         public AdSize AdSize { get; set; }
 
-        public string AdUnitId { get; set; }
+        string adUnitId;
+
+        public string AdUnitId
+        {
+            get => adUnitId;
+            set => adUnitId = adUnitId == null ? value : throw new InvalidOperationException("this AdView has its ad unit id already");
+        }
 
         public int RequestsLoaded { get; private set; }
 

@@ -188,7 +188,7 @@ namespace telteBex.components
                 }
             }
 
-           if(IsRequired && !Validator.isValid("IsRequired", selVal) ){
+           if(IsRequired && (!IsSelected || !Validator.isValid("IsRequired", selVal)) ){
                 validator_errors.Add("IsRequired|" + selVal + "|null");
            }
 

@@ -50,7 +50,7 @@ namespace telteBex.components
             baseData(parameters);
             foreach (KeyValuePair<string, object> entry in parameters)
             {
-                if (Utils.getProperty(new CheckBox(), entry.Key) && entry.Key == "Checked")
+                if (Utils.getProperty(new CheckBox(), "Is" + entry.Key) && entry.Key == "Checked")
                 {
                     Checkbox.IsChecked = true;
                     IsChecked = true;
@@ -114,7 +114,7 @@ namespace telteBex.components
 
             if (IsRequired)
             {
-                if (!Validator.isValid("IsRequired", selVal, null))
+                if (!Checkbox.IsChecked || !Validator.isValid("IsRequired", selVal, null))
                 {
                     errors.Add("IsRequired|" + selVal + "|null");
                 }

@@ -74,7 +74,7 @@ namespace telteBex.components
             }
             /* fin parametros */
 
-            buildListFlow();
+            buildListFlow(null, _cell).refresh();
 
             StackLayout con = new StackLayout();
             con.Children.Add(_listFlow);
@@ -140,7 +140,8 @@ namespace telteBex.components
                 { "sender", sender}, {"eventArgs", e}
             };
             onEvtData("OnListViewFlowItemAppearing", pars);
-            var item = e.Item as BaseModel;
+            // The list's rows are groups of FlowColumnCount items: the row's last item counts.
+            var item = e.Item is IList row && row.Count > 0 ? row[row.Count - 1] : e.Item;
             int idx = _items.IndexOf(item);
 
             if(_items.Count-2 <= idx){
@@ -223,7 +224,7 @@ namespace telteBex.components
         }
         //!clear
         public void clear(){
-            ((IList)_listFlow.FlowItemsSource).Clear();
+            ((IList)_listFlow.FlowItemsSource)?.Clear();
             _items.Clear();
 
             refresh();

@@ -346,8 +346,8 @@ namespace telteBex.components
                             item_with_child = Utils.MergeDictionary(item, item_with_child);
 
                             object current_el_mult = buildFormElement(item_with_child, group);
-                            ((BaseView)current_el_mult)._Index = itm;
-                            String itemKey = ((item_with_child.ContainsKey("Value")) ? item_with_child["Value"].ToString() : null);
+                            if (current_el_mult != null) ((BaseView)current_el_mult)._Index = itm;
+                            String itemKey = ((item_with_child.ContainsKey("Value")) ? item_with_child["Value"].ToString() : itm.ToString());
                             String multKey = keyName + "@" + itemKey;
 
                             _formElemsMultichild[keyName] = (_formElemsMultichild.ContainsKey(keyName)) ? _formElemsMultichild[keyName] : new Dictionary<string, object>();

@@ -116,7 +116,7 @@ namespace telteBex.components {
                 }
                 if (param.Key=="IsPassword") {
                     Input.IsPassword = (bool)param.Value;
-                    IsPassword=true;
+                    IsPassword=(bool)param.Value;
                 }
                 if (param.Key=="IsReadonly") {
                     setReadonly((bool)param.Value);
@@ -138,7 +138,7 @@ namespace telteBex.components {
                     IsRequired = (bool)param.Value;
                 }
                 if (param.Key=="IsHidden") {
-                    setHidden(true);
+                    setHidden((bool)param.Value);
                 }
 
                 if (param.Key=="typesValidable") {
@@ -179,7 +179,7 @@ namespace telteBex.components {
         public void setReadonly(Boolean _bo) {
             Input.IsEnabled = !_bo;
             InputArea.IsEnabled = !_bo;
-            IsReadonly = true;
+            IsReadonly = _bo;
         }
 
         public void setGridMode(int mode) {
@@ -270,7 +270,7 @@ namespace telteBex.components {
 
 
         public static new BaseInputView seeder(object _del) {
-            var view = new BaseInputView();
+            var view = new BaseInputView(_del);
             view.buildData(new Dictionary<string, Object> {
                 {"Text","Label"},
                 {"Placeholder","Placeholder"}

@@ -3,6 +3,7 @@ using telteBex.views;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
 namespace telteBex.components
@@ -99,7 +100,7 @@ namespace telteBex.components
             }
 
 
-            _list.ItemsSource = new List<object>();
+            _list.ItemsSource = new ObservableCollection<object>();
             List<object> startItems = _items;
             _items = new List<object>();
             buildList(startItems, _cell);

@@ -270,7 +270,7 @@ public partial class BasePageView : BaseView
       if (!elements.ContainsKey(nameKey))
       {
         this.elements.Add(nameKey, eleIns);
-        ((StackLayout)this.contentView).Children.Add((View)eleIns);
+        ((Layout<View>)this.contentView).Children.Add((View)eleIns);
       }
     }
   }
@@ -375,7 +375,7 @@ public partial class BasePageView : BaseView
         AbsoluteLayout.SetLayoutBounds(item.Value, item.Value._Rectangle);
         for (int i = 0; i < item.Value._AbsoluteLayoutFlags.Count; i++)
         {
-          AbsoluteLayout.SetLayoutFlags(item.Value, item.Value._AbsoluteLayoutFlags[i]);
+          AbsoluteLayout.SetLayoutFlags(item.Value, AbsoluteLayout.GetLayoutFlags(item.Value) | item.Value._AbsoluteLayoutFlags[i]);
         }
         ((AbsoluteLayout)ele).Children.Add(item.Value);
       }
@@ -465,8 +465,10 @@ public partial class BasePageView : BaseView
 
         this.scrollView = new ScrollView {HeightRequest = rootBox.Height, BackgroundColor = Color.Transparent};
         rootBox.Children.Clear();
+        if (topBar != null && !this.headerHide) rootBox.Children.Add(topBar);
         rootBox.Children.Add(contentView);
         rootBox.Children.Add(getLoadingOverlay().getLoadView());
+        if (bottomBar != null && !this.footerHide) rootBox.Children.Add(bottomBar);
         scrollView.Content = rootBox;
         Utils.log(this._Name+ "::scrollView ("+ rootBox.Height +")");
         scrollView.Content.BackgroundColor = Color.Transparent;

@@ -75,7 +75,7 @@ namespace telteBex.components
 
 
                 this.addItem(index, title);
-                if (this.selVal.Equals(key))
+                if (this.selVal.Equals(index))
                 {
                     this.indVal = i;
                 }
@@ -256,7 +256,7 @@ namespace telteBex.components
 
                 if (item.Key == "IsHidden")
                 {
-                    this.setHidden(true);
+                    this.setHidden((bool)item.Value);
                 }
             }
 
@@ -310,7 +310,7 @@ namespace telteBex.components
                 }
             } else if (this.PickerType == "time")
             {
-                if (! Utils.isEmpty(this.Text))
+                if (! Utils.isEmpty(this.selVal))
                 {
                     try
                     {
@@ -369,6 +369,7 @@ namespace telteBex.components
         public override void setValue(Object _val)
         {
             this.selVal = _val + "";
+            this.indVal = this.getItems().FindIndex(item => item["key"] == this.selVal);
             this.setChangeIpt();
         }
 

@@ -538,7 +538,7 @@ namespace telteBex.components {
 			else if (step == 2) {
 				if (errors.ContainsKey("birthday") ||
 				errors.ContainsKey("height") ||
-				errors.ContainsKey("width") ||
+				errors.ContainsKey("weight") ||
 				errors.ContainsKey("gender")
 				) {
 					Utils.viewAlert((ContentPage)_delegate, LangApp.l("Attenzione"), LangApp.l("Completa i campi correttamente prima di proseguire", null));
