@@ -85,6 +85,45 @@ namespace telteBex.Tests
             Assert.DoesNotContain("ALERT", session.Run("answer Cancel"));
         }
 
+        static string Picture(string key) =>
+            (string)((List<object>)LoginApp.GetLoginApp().userData()["pictures"]).Cast<Dictionary<string, object>>().Single(p => (string)p["key"] == key)["value"];
+
+        static void TakePicture(Session session, int index)
+        {
+            session.Run("photo " + Path.Combine(AppContext.BaseDirectory, "photo.jpg"));
+            Assert.Contains("ACTION SHEET: Scegli un foto", session.Run("web eval callObjC('setPicture', JSON.stringify({index:" + index + ", key:'p" + index + "'}))"));
+            Assert.Contains("Dati salvati correttamente", session.Run("answer Scatta nuova foto"));
+            session.Run("answer OK");
+        }
+
+        [Fact]
+        public void APictureUploadKeepsTheOtherPictures()
+        {
+            var session = Profile("pictures@example.com");
+            session.Run("tap I tuoi dati");
+            TakePicture(session, 0);
+            var first = Picture("p0");
+            Assert.StartsWith(backend.Url + "files/", first);
+            session.Run("back");
+            session.Run("tap I tuoi dati");
+            TakePicture(session, 1);
+            Assert.Equal(first, Picture("p0"));
+            Assert.StartsWith(backend.Url + "files/", Picture("p1"));
+        }
+
+        [Fact]
+        public void ACancelledPictureLeavesTheNextPhotoToTheAvatar()
+        {
+            var session = Profile("picture.cancel@example.com");
+            session.Run("tap I tuoi dati");
+            session.Run("web eval callObjC('setPicture', JSON.stringify({index:2, key:'p2'}))");
+            session.Run("answer Cancel");
+            session.Run("photo " + Path.Combine(AppContext.BaseDirectory, "photo.jpg"));
+            session.Run("web click #avatar");
+            Assert.Contains("Dati salvati correttamente", session.Run("answer Scatta nuova foto"));
+            Assert.StartsWith(backend.Url + "files/", (string)LoginApp.GetLoginApp().userData()["avatar"]);
+        }
+
         [Fact]
         public void AFailedUploadGivesItsAlert()
         {

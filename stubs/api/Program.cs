@@ -1,7 +1,8 @@
 // The backend stand-in: the routes of Define.getAppWsObject() that the app calls, with real state
-// kept in memory: users with hashed passwords (seeded from users.json), tokens issued at login and
-// checked from the SAF-PWA-TOKEN/SAF-PWA-ID headers on every user call, verification codes,
-// uploaded files and contact messages. Mail it would send is printed on the console.
+// kept in memory: users with hashed passwords, avatar and pictures (seeded from users.json), tokens
+// issued at login and checked from the SAF-PWA-TOKEN/SAF-PWA-ID headers on every user call,
+// verification codes, uploaded files and contact messages. Mail it would send is printed on the
+// console.
 // Start: dotnet run --project stubs/api -- <port>   (binds http://127.0.0.1:<port>/)
 using System.Security.Cryptography;
 using System.Text.Json;
@@ -146,6 +147,7 @@ class User
     public int Id;
     public string Name, Lastname, Email, Avatar = "", Salt, Hash, Code;
     public bool Verified;
+    public JsonArray Pictures = new JsonArray();
 
     public JsonObject Json() => new JsonObject
     {
@@ -157,6 +159,7 @@ class User
         ["emailPrivate"] = Email,
         ["phonePrivate"] = "",
         ["avatar"] = Avatar,
+        ["pictures"] = Pictures.DeepClone(),
         ["status"] = 1
     };
 }
@@ -309,6 +312,7 @@ class Store
             if (data["lastname"] != null) user.Lastname = (string)data["lastname"];
             if (email != null) user.Email = email.Trim();
             if (data["avatar"] != null) user.Avatar = (string)data["avatar"];
+            if (data["pictures"] is JsonArray pictures) user.Pictures = (JsonArray)pictures.DeepClone();
             if (!string.IsNullOrEmpty((string)data["password"])) user.Hash = HashOf((string)data["password"], user.Salt);
             return new JsonObject { ["success"] = true, ["user"] = new JsonObject { ["obj"] = user.Json() } };
         }

@@ -96,6 +96,8 @@ namespace telteBex.page
                     }
                 } 
 
+                setPictures(data.ContainsKey("pictures") ? data["pictures"] as List<object> : null);
+
                 string json = Utils.dictionaryToJsonString(new Dictionary<string, object>(){
                     {"profile",data}
                 });
@@ -356,7 +358,12 @@ namespace telteBex.page
                         {"file",filePath}
                     }, true);
                 }
-            }                
+            }
+            else
+            {
+                // Cancelled: a picture chosen before does not claim the next upload.
+                pictureIndex = -1;
+            }
         }
 
         //picker
