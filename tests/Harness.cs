@@ -28,13 +28,20 @@ namespace telteBex.Tests
         [ModuleInitializer]
         internal static void Init()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Port = FreePort();
             Settings = Path.Combine(Path.GetTempPath(), "telteBex-tests-" + Port + ".json");
             Environment.SetEnvironmentVariable("TELTEBEX_API_URL", "http://127.0.0.1:" + Port + "/");
             Environment.SetEnvironmentVariable("TELTEBEX_SETTINGS", Settings);
+        }
+
+        /// <summary>A loopback port nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public static string Root()

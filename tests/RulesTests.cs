@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -285,10 +284,7 @@ namespace telteBex.Tests
         /// <summary>Runs a call against a server on this machine and hands back the request it received.</summary>
         static (HttpListenerRequest request, string body) Received(Action<WebService, string> call)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            var url = "http://127.0.0.1:" + Setup.FreePort() + "/";
             using var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
