@@ -5,7 +5,8 @@ namespace telteBex.Droid {
     
     public partial class Resource {
         
-        // The attribute arrays that Styleable's static constructor (Resource.3.designer.cs) fills.
+        // The attribute arrays that Styleable's static constructor fills
+        // (Resource.StyleableValuesAndXml.Designer.cs).
         public partial class Styleable {
             
             public static int[] ActionBar;
