@@ -33,7 +33,7 @@ public class SimpleView : WebViewPage{
 
        // The loading view shows only for a first page, when "page" is missing or ≤ 1. Page 2 and
        // later load without it.
-       if( (object)paramsObj["param"]["page"]==null || Utils.getInt(paramsObj["param"]["page"])<=1){  
+       if( paramsObj["param"]["page"]==null || Utils.getInt(paramsObj["param"]["page"])<=1){  
          LoadingView(true);
        }
 

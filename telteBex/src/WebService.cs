@@ -442,7 +442,7 @@ class WebService
                 Utils.log("WebService.actionCallBack [objectRef] Exception " ,ex+"");
             }
             
-            if (method != (System.Reflection.MethodInfo)null)
+            if (method != null)
             {
                 method.Invoke(objectRef, args);
                 return;
@@ -458,7 +458,7 @@ class WebService
                 Utils.log("WebService.actionCallBack [controller] Exception ", ex+"");
             }
 
-            if (method != (System.Reflection.MethodInfo)null)
+            if (method != null)
             {
                 method.Invoke(controller, args);
             }
@@ -589,7 +589,7 @@ class WebService
         Dictionary<string, Object> headersDi = jsonTodictionary("headers", param["headers"]);
         if (webObjService != null)
         {
-            Dictionary<string, Object> wso = (Dictionary<string, Object>)webObjService.getWs(nameToVar);
+            Dictionary<string, Object> wso = webObjService.getWs(nameToVar);
             
             if (wso == null)
             {

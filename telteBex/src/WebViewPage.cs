@@ -465,7 +465,7 @@ public class WebViewPage
     {
             foreach (JToken jItem in param.Children<JObject>().Properties())
             {
-                var jProperty = (JProperty)(object)jItem;
+                var jProperty = (JProperty)jItem;
                 JToken jToken = jProperty.Value;
                 objectDict.Add(jProperty.Name ?? "",jToken?.ToString() ?? "");
             }
@@ -915,7 +915,7 @@ public class WebViewPage
         _function = _evts[_evtna];
       }
         var methInfo = this._delegate.GetType().GetMethod(_function);
-        if (methInfo != (MethodInfo)null){
+        if (methInfo != null){
             return methInfo.Invoke(this._delegate, new[]{args});
         }
 

@@ -169,14 +169,14 @@ namespace telteBex.components
                     if (el.Value.IsMultiple)
                     {
                         String multifKey = el.Value._Key;
-                        ((BaseView)el.Value).WidthRequest = (System.Double)flexWidth(0, multifKey);
+                        el.Value.WidthRequest = flexWidth(0, multifKey);
                         if (multifKey != null && !flexLayouts.ContainsKey(multifKey)) 
                         {
                             FlexLayout flex = buildFlex(multifKey);
                             flexLayouts.Add(multifKey, flex);
                             base_content.Children.Add(flexLayouts[multifKey]);
 
-                            flexLayouts[multifKey].Children.Add((BaseView)el.Value);
+                            flexLayouts[multifKey].Children.Add(el.Value);
                         }
                         else
                         {
@@ -201,13 +201,13 @@ namespace telteBex.components
                             if (el.Value.IsMultiple)
                             {
                                 String multifKey = el.Value._Key;
-                                ((BaseView)el.Value).WidthRequest = (System.Double)flexWidth(0, multifKey);
+                                el.Value.WidthRequest = flexWidth(0, multifKey);
                                 if (multifKey != null && !flexLayouts.ContainsKey(multifKey))
                                 {
                                     FlexLayout flex = buildFlex(multifKey);
                                     flexLayouts.Add(multifKey, flex);
                                     ((StackLayout)groups[grp_key]).Children.Add(flexLayouts[multifKey]);
-                                    flexLayouts[multifKey].Children.Add((BaseView)el.Value);
+                                    flexLayouts[multifKey].Children.Add(el.Value);
                                 }
                                 else
                                 {
@@ -225,14 +225,14 @@ namespace telteBex.components
                             if (el.Value.IsMultiple)
                             {
                                 String multifKey = el.Value._Key;
-                                ((BaseView)el.Value).WidthRequest = (System.Double)flexWidth(0, multifKey);
+                                el.Value.WidthRequest = flexWidth(0, multifKey);
 
                                 if (multifKey != null && !flexLayouts.ContainsKey(multifKey))
                                 {
                                     FlexLayout flex = buildFlex(multifKey);
                                     flexLayouts.Add(multifKey, flex);
                                     ((FlexLayout)groups[grp_key]).Children.Add(flexLayouts[multifKey]);
-                                    flexLayouts[multifKey].Children.Add((BaseView)el.Value);
+                                    flexLayouts[multifKey].Children.Add(el.Value);
                                 }
                                 else
                                 {

@@ -132,7 +132,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemSelected", _dict_);
         }
         public void OnListViewItemTapped(object sender, ItemTappedEventArgs e)
@@ -140,7 +140,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemTapped", _dict_);
         }
         public void OnListViewScrolled(object sender, ScrolledEventArgs e)
@@ -148,7 +148,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewScrolled", _dict_);
         }
 
@@ -157,7 +157,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewRefreshing", _dict_);
         }
 
@@ -166,7 +166,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemAppearing", _dict_);
             BaseModel baseModel = e.Item as BaseModel;
             int checkIndex = _items.IndexOf(baseModel);
@@ -181,7 +181,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemsEnd", _dict_);
         }
 
@@ -266,7 +266,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemOnMore", _dict_);
         }
         public void OnDelete(object sender, EventArgs e)
@@ -275,7 +275,7 @@ namespace telteBex.components
             var _dict_ = new Dictionary<string, object>() {
                 { "sender", sender },
                 { "eventArgs", e }
-            } as Dictionary<string, object>;
+            };
             onEvtData("OnListViewItemOnDelete", _dict_);
         }
 

@@ -270,7 +270,7 @@ public partial class BasePageView : BaseView
       if (!elements.ContainsKey(nameKey))
       {
         this.elements.Add(nameKey, eleIns);
-        ((Layout<View>)this.contentView).Children.Add((View)eleIns);
+        ((Layout<View>)this.contentView).Children.Add(eleIns);
       }
     }
   }
@@ -624,11 +624,11 @@ public BaseMenuView getMenu(string _file = "menu", string _bg = null, bool _visi
   {
     if (this.isModal)
     {
-      await ((ContentPage)this.ContentPageDelegate).Navigation.PopModalAsync(true);
+      await this.ContentPageDelegate.Navigation.PopModalAsync(true);
     }
     else
     {
-       await ((ContentPage)this.ContentPageDelegate).Navigation.PopAsync(true);
+       await this.ContentPageDelegate.Navigation.PopAsync(true);
     }
   }
   //Controla side menu;	
@@ -643,19 +643,19 @@ public BaseMenuView getMenu(string _file = "menu", string _bg = null, bool _visi
     var goPage = new SimplePage(_page, _title, _view, _params, "StackLayout");
       if (_isModal)
       {
-        await ((ContentPage)this.ContentPageDelegate).Navigation.PushModalAsync(goPage, true);
+        await this.ContentPageDelegate.Navigation.PushModalAsync(goPage, true);
       }
       else
       {
         
-        await ((ContentPage)this.ContentPageDelegate).Navigation.PushAsync(goPage, true);
+        await this.ContentPageDelegate.Navigation.PushAsync(goPage, true);
       }
   }
   //Virtual function
   public virtual void didMenuAction(string _action, string _params = null){
     if(_action == "PageView" && _params != null){ 
       boxMenuOpen(false);
-      JObject jsonVal = Utils.jsonData((string)_params);
+      JObject jsonVal = Utils.jsonData(_params);
 
       string page = jsonVal.ContainsKey("page") ? (string)jsonVal["page"] : "simple";
       string view = jsonVal.ContainsKey("view") ? (string)jsonVal["view"] : "simple";

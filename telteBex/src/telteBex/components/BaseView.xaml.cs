@@ -161,7 +161,7 @@ namespace telteBex.components
 
         public object onEvtData(string _evtna, Dictionary<string, object> args)
         {
-            onEvtDataVirtual((Dictionary<string, object>)args);
+            onEvtDataVirtual(args);
 
             if (this._delegate != null)
             {

@@ -41,9 +41,9 @@ namespace telteBex.page
             {   
                 BaseMenuView base_menu_view =(BaseMenuView)vp.getElement("BaseMenuView");
 
-                ((VisualElement)base_menu_view.menu_list._list).BackgroundColor =Utils.color("FFFFFF");
-                ((VisualElement)base_menu_view.Content).BackgroundColor =Utils.color("FFFFFF");
-                ((VisualElement)Content).BackgroundColor =Utils.color("FFFFFF");
+                base_menu_view.menu_list._list.BackgroundColor =Utils.color("FFFFFF");
+                base_menu_view.Content.BackgroundColor =Utils.color("FFFFFF");
+                Content.BackgroundColor =Utils.color("FFFFFF");
 
                 loadDelay();
             }        
@@ -80,8 +80,8 @@ namespace telteBex.page
             }
 
             BaseMenuView base_menu_view_2 =(BaseMenuView)vp.getElement("BaseMenuView");
-            ((VisualElement)base_menu_view_2.menu_list._list).BackgroundColor =Utils.color("FFFFFF");
-            ((VisualElement)base_menu_view_2.menu_list.Content).BackgroundColor =Utils.color("FFFFFF");
+            base_menu_view_2.menu_list._list.BackgroundColor =Utils.color("FFFFFF");
+            base_menu_view_2.menu_list.Content.BackgroundColor =Utils.color("FFFFFF");
 
           
             ((BaseMenuView)vp.getElement("BaseMenuView")).menu_label.setValue(firstname +" "+ lastname);
