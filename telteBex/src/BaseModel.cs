@@ -132,10 +132,9 @@ public class BaseModel
 
     public Dictionary<string, Object> toDict()
     {
-        BaseModel _b = this;
         Dictionary<string, Object> _return = new Dictionary<string, object>();
         
-        PropertyInfo[] _properties = _b.GetType().GetProperties();
+        PropertyInfo[] _properties = this.GetType().GetProperties();
         
         
         foreach (var _m in _properties)

@@ -61,7 +61,7 @@ public class Geo
 
             
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return new Dictionary<string, object>(){{"error", "position"}};
         }
@@ -146,7 +146,7 @@ public class Geo
 
             return true;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }

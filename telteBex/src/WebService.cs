@@ -49,7 +49,7 @@ class WebService
         {
             return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }
@@ -164,31 +164,25 @@ class WebService
     { 
             string url = paramForRequest(type, host, param); 
 
-            string _method = method;
-            string _host = host;
-            _host = _host + url;
-
-            requestWebService(_host, _method, postData, headerdata, sel, selInfo, selError);
+            requestWebService(host + url, method, postData, headerdata, sel, selInfo, selError);
     }
 
     public async Task requestWebService(string url, string method, Dictionary<string, string> postData, Dictionary<string, string> headerdata, string sel, Dictionary<string, Object> selInfo, string selError = null)
     {         
         if (connected())
         {
-        
-            string requestUri = url;
 
             if (method == METHOD_GET)
             {
 
-                Utils.log("NSHTTPURLResponse to url : ", requestUri + " ");
-                await getRequestWithParam(requestUri, sel, selInfo, null, method, headerdata, selError);
+                Utils.log("NSHTTPURLResponse to url : ", url + " ");
+                await getRequestWithParam(url, sel, selInfo, null, method, headerdata, selError);
 
             }
             else
             {
-                Utils.log("NSHTTPURLResponse to url :", requestUri + " andpost: " + postData);
-                await getRequestWithParam(requestUri, sel, selInfo, postData, method, headerdata, selError);
+                Utils.log("NSHTTPURLResponse to url :", url + " andpost: " + postData);
+                await getRequestWithParam(url, sel, selInfo, postData, method, headerdata, selError);
             }
 
         }
@@ -227,26 +221,18 @@ class WebService
                 {
                     foreach (string p in param.Keys)
                     {
-                        string param1 = p;
-
                         string param1val = param[p] ?? "";
                         
-                        postContent = postContent + andstr + param1 + equalstr + param1val;
+                        postContent = postContent + andstr + p + equalstr + param1val;
 
                         andstr = "&";
                     }
                 }
                 
-                string postContentS = "";
-                postContentS = postContent ?? "";
-
                 if(headers!=null)
                 foreach (string p in headers.Keys)
                 {
-                    string param1 = p;
-                    string param1val = headers[p];
-
-                    httpClient.DefaultRequestHeaders.Add(param1, param1val);
+                    httpClient.DefaultRequestHeaders.Add(p, headers[p]);
                 }
 
                 Utils.print_r("WebService.Post:", param, "");
@@ -260,7 +246,6 @@ class WebService
                     if (param!=null)
                     foreach (string p in param.Keys)
                     {
-                        var param1 = p;
                         var isfile = Regex.Match(p, "uploadfile_", RegexOptions.IgnoreCase).Success;
                          
                         string param1val = param[p] ?? "";
@@ -275,23 +260,23 @@ class WebService
                         {
                             ByteArrayContent contentfile = new ByteArrayContent(File.ReadAllBytes(param1val));
                             string filename = Utils.fileNameFromPath(param1val);
-                            multiForm.Add(contentfile, param1, filename);
+                            multiForm.Add(contentfile, p, filename);
 
                         }
                         else
                         {
-                            if (param1 == "__ContentJson")
+                            if (p == "__ContentJson")
                             {
                                 Utils.log("WebService __ContentJson", param1val ?? "");
                                 stringContent = new StringContent(param1val, Encoding.GetEncoding(ResultEncoding), "application/json");
                             }
-                            if (param1 == "__File")
+                            if (p == "__File")
                             {
                                 Utils.log("WebService __File", param1val ?? "");
                                 fileContent = new ByteArrayContent(File.ReadAllBytes(param1val));
                             }
                             var file = new StringContent(param1val);
-                            multiForm.Add(file, param1);
+                            multiForm.Add(file, p);
                         }
                     }
 
@@ -325,7 +310,7 @@ class WebService
                     Utils.log("WebService PRE-ASYNC httppost contents", formlist + "");
                     httpPost = await httpClient.PostAsync(requestUri, formlist);
                 } else {
-                    StringContent content2 = new StringContent(postContentS, Encoding.GetEncoding(ResultEncoding));
+                    StringContent content2 = new StringContent(postContent, Encoding.GetEncoding(ResultEncoding));
                     Utils.log("WebService PRE-ASYNC httppost contents", content2 + "");
                     httpPost = await httpClient.PostAsync(requestUri, content2);
                 }
@@ -339,9 +324,8 @@ class WebService
                 {
                     foreach (string p in param.Keys)
                     {
-                        string param1 = p;
                         string param1val = param[p];
-                        getContent = getContent + init + param1 + equalstr + param1val;
+                        getContent = getContent + init + p + equalstr + param1val;
 
                         init = "&";
                     }
@@ -352,10 +336,7 @@ class WebService
                 if (headers != null)
                     foreach (string p in headers.Keys)
                     {
-                        string param1 = p;
-                        string param1val = headers[p];
-
-                        httpClient.DefaultRequestHeaders.Add(param1, param1val);
+                        httpClient.DefaultRequestHeaders.Add(p, headers[p]);
                     }
 
                 httpPost = await httpClient.GetAsync(requestUri);

@@ -300,13 +300,6 @@ public class WebViewPage
     
       if (e.Result.Equals(WebNavigationResult.Failure) && e.Url.Replace(SCHEMA_CALL_OBJ_C + ":", "") != e.Url){
         Utils.log("webOnEndNavigating.e.Failure.urlschemaObjC", e.Url);
-
-        if (!useForm){
-            var htmlSourcExt = webView.Source;
-            if (htmlSource != null){
-              htmlSourcExt = htmlSource;
-            }
-        }
       }
       if (autoLoadingView){
               LoadingView(false);
@@ -414,8 +407,7 @@ public class WebViewPage
 
     public async System.Threading.Tasks.Task<string> callJsAsync(string str)
     {
-          var resultjs = await webView.EvaluateJavaScriptAsync(str);
-       return resultjs;
+       return await webView.EvaluateJavaScriptAsync(str);
     }
 
     public void runJs(string str)
@@ -443,10 +435,6 @@ public class WebViewPage
       LoadingView(true);
       log("willWebServiceObjC", name);
       var paramObj = Utils.jsonData(paramsStr);
-      if (paramObj["name"] != null)
-      {
-          var webservice_ = paramObj["name"]?.ToString();
-      }
        Task.Delay(1000);
        doWebServiceObjC(name,paramObj);
   }

@@ -213,7 +213,7 @@ namespace telteBex.components
                     ImageButton.Source = ImageSource.FromUri(new Uri(_url));
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }

@@ -202,8 +202,6 @@ namespace telteBex.components
         public void BaseFormView_ButtonView_Click(Dictionary<string, object> args)
         {
             Utils.print_r("BaseButtonView_Click_2",args);
-            object _tag;
-            args.TryGetValue("tag",out _tag);
         }
     }
 }

@@ -279,12 +279,11 @@ public partial class BasePageView : BaseView
   {
     int len = this.elements.Count;
     string nameKey = "dom_" + len.ToString();
-    Dictionary<string, object> child = _child;
-    if (child.ContainsKey("Key"))
+    if (_child.ContainsKey("Key"))
     {
-      nameKey = child["Key"].ToString();
+      nameKey = _child["Key"].ToString();
     }
-    object ele = buildChildElement(child);  
+    object ele = buildChildElement(_child);  
     this.addElementObj(nameKey, (BaseView) ele);  
   }
   public Dictionary<string, BaseView> buildBasePageView(List<Dictionary<string,  Object>> _children)
@@ -293,12 +292,11 @@ public partial class BasePageView : BaseView
     foreach (Dictionary<string, Object> child in _children)
     {
       string nameKey = "dom_" + len.ToString();
-      Dictionary<string, object> row = child;
-      if (row.ContainsKey("Key"))
+      if (child.ContainsKey("Key"))
       {
-        nameKey = row["Key"].ToString();
+        nameKey = child["Key"].ToString();
       }
-      object ele = buildChildElement(row);
+      object ele = buildChildElement(child);
       if (ele != null)
       {
         if (!elements.ContainsKey(nameKey))
@@ -756,7 +754,6 @@ public BaseMenuView getMenu(string _file = "menu", string _bg = null, bool _visi
    public SimpleView getWebView(string _file = "blank", object _del = null, string _stringParam = "{}", bool _visibile = false, bool _webHybrid = false)
         {
             Utils.log("ViewPage::getView");
-            SimpleView view = new SimpleView(this);
             SimpleView webView = new SimpleView(this)
             {
                 stringParam = _stringParam,

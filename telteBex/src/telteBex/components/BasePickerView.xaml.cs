@@ -303,7 +303,7 @@ namespace telteBex.components
                           CultureInfo.InvariantCulture);
                         this.datePicker.Date = pDate;
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         
                     }
@@ -317,7 +317,7 @@ namespace telteBex.components
 
                         this.timePicker.Time = TimeSpan.Parse(this.selVal);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         
                     }

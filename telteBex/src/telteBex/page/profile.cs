@@ -75,7 +75,7 @@ namespace telteBex.page
                     base_menu_view.menu_image.setValue(ImageSource.FromUri(new Uri(avatar)));
                 }
                  
-            }catch (Exception e)
+            }catch (Exception)
             {
             }
 

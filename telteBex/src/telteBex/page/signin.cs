@@ -84,7 +84,7 @@ namespace telteBex.page
 
         public void didLoadDataSignin(Dictionary<string, object> dict, Dictionary<string, object> info)
         {
-            if (!isSuccess(dict, out Dictionary<string, object> result))
+            if (!isSuccess(dict, out _))
             {
                 //back to the data step
                 signInView()._step = 1;
@@ -96,7 +96,7 @@ namespace telteBex.page
 
         public void didLoadDataResend(Dictionary<string, object> dict, Dictionary<string, object> info)
         {
-            if (!isSuccess(dict, out Dictionary<string, object> result))
+            if (!isSuccess(dict, out _))
             {
                 Utils.viewAlert(this, LangApp.l("Attenzione"), LangApp.l("Non è stato possibile completare l'operazione"));
             }

@@ -136,7 +136,7 @@ namespace telteBex.page
                 try
                 {  
                     _avatar = Define.getThumbUrl(_avatar,300,300);
-                }catch(Exception e)
+                }catch (Exception)
                 {
   
                 }
