@@ -314,10 +314,9 @@ namespace telteBex.components
             int ig = 0;
             string group = null;
             Dictionary<string, BaseView> inner_elems = new Dictionary<string, BaseView>();
-            foreach (var el in _formElems)
+            foreach (var element in _formElems)
             {
                 String keyName = "Inpt_" + i.ToString();
-                var element = el;
                 if (element.ContainsKey("Key")) keyName = element["Key"].ToString();
                 //group
                 if (element.ContainsKey("Component") && element["Component"].Equals("Group"))
