@@ -137,22 +137,22 @@ public class BaseModel
         PropertyInfo[] _properties = this.GetType().GetProperties();
         
         
-        foreach (var _m in _properties)
+        foreach (var property in _properties)
         {
-            string _n = _m.Name;
+            string name = property.Name;
             // "Item" is this indexer itself, and reading it without an index argument would throw.
             // Only properties are listed, so public fields are not included.
-            if (_n == "Item") continue;
+            if (name == "Item") continue;
             
-            object _v = this[_n];
-            if(_v != null)
+            object value = this[name];
+            if(value != null)
             {
                 // Values are stored as strings; nulls stay null.
-                _return.Add(_n, _v.ToString());
+                _return.Add(name, value.ToString());
             }
             else
             {
-                _return.Add(_n, null);
+                _return.Add(name, null);
             }
         }
         

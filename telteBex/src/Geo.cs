@@ -54,10 +54,10 @@ public class Geo
 
 
             // Some cultures write a decimal comma, so 45,4642 is turned into "45.4642".
-            var _la = position.Latitude.ToString().Replace(",", ".");
-            var _lo = position.Longitude.ToString().Replace(",", ".");
+            var lat = position.Latitude.ToString().Replace(",", ".");
+            var lng = position.Longitude.ToString().Replace(",", ".");
             
-            return new Dictionary<string, object>(){{"lat", _la},{"lng", _lo}, {"position", true}};
+            return new Dictionary<string, object>(){{"lat", lat},{"lng", lng}, {"position", true}};
 
             
         }
@@ -99,14 +99,14 @@ public class Geo
                     
                     // With no current page no alert can be shown, so the result is false without
                     // asking.
-                    var _d = Application.Current?.MainPage?.DisplayAlert(title, info, ok, cancel);
-                    if (_d == null)
+                    var alert = Application.Current?.MainPage?.DisplayAlert(title, info, ok, cancel);
+                    if (alert == null)
                     {
                         //error
                         return false;
                     }
 
-                    if (await _d)
+                    if (await alert)
                     {
                         CrossPermissions.Current.OpenAppSettings();
                     }
@@ -129,14 +129,14 @@ public class Geo
                     var ok = "Settings";
                     var cancel = "Maybe later";
                     
-                    var _d = Application.Current?.MainPage?.DisplayAlert(title, info, ok, cancel);
-                    if (_d == null)
+                    var alert = Application.Current?.MainPage?.DisplayAlert(title, info, ok, cancel);
+                    if (alert == null)
                     {
                         //error
                         return false;
                     }
                     
-                    if (await _d)
+                    if (await alert)
                     {
                         CrossPermissions.Current.OpenAppSettings();
                     }

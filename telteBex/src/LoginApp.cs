@@ -42,15 +42,15 @@ public class LoginApp
 
     public void init()
     {
-        var t = (string)Utils.loadData("token");
-        var i = Utils.getInt(Utils.loadData("id"));
-        var il = Utils.loadData("isLogin");
+        var savedToken = (string)Utils.loadData("token");
+        var savedId = Utils.getInt(Utils.loadData("id"));
+        var savedIsLogin = Utils.loadData("isLogin");
         
-        if ( t != null && t != "" && i != 0 && i > 0 && il != null)
+        if ( savedToken != null && savedToken != "" && savedId != 0 && savedId > 0 && savedIsLogin != null)
         {
             preCheckToken = true;
-            this.id = i;
-            this.token = t;
+            this.id = savedId;
+            this.token = savedToken;
         }
 
         Define.getAppWsObject().setHeader(
@@ -345,11 +345,11 @@ public class LoginApp
             }
 
             Console.WriteLine(this._Name + "::onEvtInvoke:" + action_name);
-            var mi = this._delegate.GetType().GetMethod(action_name);
+            var method = this._delegate.GetType().GetMethod(action_name);
 
-            if (mi != null)
+            if (method != null)
             {
-                return mi.Invoke(this._delegate, new[] { args });
+                return method.Invoke(this._delegate, new[] { args });
             }
         }
         return null;
@@ -457,8 +457,8 @@ public class LoginApp
         if (result != null && Utils.getInt(result["id"].ToString()) > 0)
         {
             // recupera preferenze:tags
-            var x = WServiceApp.getResultObj(Utils.jsonData((dict["data"].ToString())));
-            var preferences = (x.ContainsKey("preferences")) ? (Dictionary<string, object>)x["preferences"] : new Dictionary<string, object>();
+            var resultObj = WServiceApp.getResultObj(Utils.jsonData((dict["data"].ToString())));
+            var preferences = (resultObj.ContainsKey("preferences")) ? (Dictionary<string, object>)resultObj["preferences"] : new Dictionary<string, object>();
             var tags = (preferences.ContainsKey("tags") && preferences["tags"] != null && preferences["tags"].GetType() == typeof(List<object>)) ? (List<object>)preferences["tags"] : new List<object>();
             result["tags"] = tags;
             login(true, this.id, this.token, result);

@@ -25,7 +25,7 @@ public class MediaUtils{
     /// <summary>
     /// No permission check happens here. The caller must already hold camera access.
     /// </summary>
-    static public async Task<string> fileCamera(string f, string p, object sender = null){
+    static public async Task<string> fileCamera(string name, string directory, object sender = null){
         
         // Initialize has to finish before the availability flags below can be read reliably.
         await CrossMedia.Current.Initialize();
@@ -36,8 +36,8 @@ public class MediaUtils{
         }
         MediaFile file = await CrossMedia.Current.TakePhotoAsync(
             new StoreCameraMediaOptions {
-                Directory = p,
-                Name      = f,
+                Directory = directory,
+                Name      = name,
                 CompressionQuality = 80
             }
         );
@@ -48,7 +48,7 @@ public class MediaUtils{
     #pragma warning disable CS0618, CS0067 // Type or member is obsolete
     [Obsolete]
     static public async Task<object> fileCameraObj(
-       string f, string p, 
+       string name, string directory, 
        object sender = null, 
        StoreCameraMediaOptions _ops=null
     ){
@@ -65,10 +65,11 @@ public class MediaUtils{
             return null;
         }
         
-        // Options passed by the caller replace all defaults, and f and p are then ignored.
+        // Options passed by the caller replace all defaults, and name and directory are then
+        // ignored.
         StoreCameraMediaOptions _opts = _ops==null? new StoreCameraMediaOptions() {
-                    Directory = p,
-                    Name = f,
+                    Directory = directory,
+                    Name = name,
                     CompressionQuality = 80
                } : _ops;
         

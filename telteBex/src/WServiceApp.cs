@@ -192,10 +192,10 @@ public class WServiceApp
                 {
                     if (((Dictionary<string, Object>) _arr[i]).ContainsKey("infoText"))
                     {
-                        var _warningInfo = (string) ((Dictionary<string, Object>) _arr[i])["infoText"];
-                        if (_warningInfo != null)
+                        var _infoText = (string) ((Dictionary<string, Object>) _arr[i])["infoText"];
+                        if (_infoText != null)
                         {
-                            _str = _str + _sep + LangApp.l(_warningInfo);
+                            _str = _str + _sep + LangApp.l(_infoText);
                             _sep = ", ";
                         }
                     }
@@ -215,22 +215,22 @@ public class WServiceApp
         {
             if (_o["result"].GetType() == typeof(JArray))
             {
-                List<object> x = new List<object>();
+                List<object> result = new List<object>();
 
                 if (_path != null && _o["result"] is JObject && ((JObject) _o["result"])[_path] != null &&
                     ((JObject) _o["result"])[_path].GetType() == typeof(JArray))
                 {
-                    x = Utils.jsonToArray((JArray) ((JObject) _o["result"])[_path]);
+                    result = Utils.jsonToArray((JArray) ((JObject) _o["result"])[_path]);
                 }
                 else
                 {
-                    x = Utils.jsonToArray((JArray) _o["result"]);
+                    result = Utils.jsonToArray((JArray) _o["result"]);
                 }
                 
                 
                 
                 
-                if(x != null) return x;
+                if(result != null) return result;
             }
         }
         return new List<object>();
@@ -248,19 +248,19 @@ public class WServiceApp
             {
                 if (_o["result"].GetType() == typeof(JObject))
                 {
-                    Dictionary<string, Object> x = new Dictionary<string, Object>();
+                    Dictionary<string, Object> result = new Dictionary<string, Object>();
 
                     if (_path != null && ((JObject) _o["result"])[_path] != null &&
                         ((JObject) _o["result"])[_path].GetType() == typeof(JObject))
                     {
-                        x = Utils.jsonToDictionary((JObject) ((JObject) _o["result"])[_path]);
+                        result = Utils.jsonToDictionary((JObject) ((JObject) _o["result"])[_path]);
                     }
                     else
                     {
-                        x = Utils.jsonToDictionary((JObject) _o["result"]);
+                        result = Utils.jsonToDictionary((JObject) _o["result"]);
                     }
                     
-                    if(x != null) return x;
+                    if(result != null) return result;
                 }
             }
             
@@ -274,12 +274,12 @@ public class WServiceApp
     /// </summary>
     public static Dictionary<string, Object> getResultObjLogin(JObject _o)
     {
-        Dictionary<string, Object> x = getResultObj(_o);
-        if(x != null)
+        Dictionary<string, Object> result = getResultObj(_o);
+        if(result != null)
         {
-            if(x.ContainsKey("success") && x.ContainsKey("isLogin"))
+            if(result.ContainsKey("success") && result.ContainsKey("isLogin"))
             {
-                return x;
+                return result;
             }
         }
         return null;
@@ -307,8 +307,8 @@ public class WServiceApp
         {
             if (_o["info"] != null)
             {
-                Dictionary<string, Object> x = Utils.jsonToDictionary((JObject) _o["info"]);
-                if(x != null) return x;
+                Dictionary<string, Object> result = Utils.jsonToDictionary((JObject) _o["info"]);
+                if(result != null) return result;
             }
         }
         

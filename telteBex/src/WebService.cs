@@ -100,43 +100,43 @@ class WebService
             string path = ((wsobject.ContainsKey("path")) ? (string)wsobject["path"] : "");
         string method = ((wsobject.ContainsKey("method")) ? (string)wsobject["method"] : "");
 
-        Dictionary<string, Object> paramXX = (wsobject.ContainsKey("param") ? (Dictionary<string, Object>)wsobject["param"] : new Dictionary<string, Object>());
-        Dictionary<string, Object> postDataXX = (wsobject.ContainsKey("post") ? (Dictionary<string, Object>)wsobject["post"] : new Dictionary<string, Object>());
+        Dictionary<string, Object> serviceParam = (wsobject.ContainsKey("param") ? (Dictionary<string, Object>)wsobject["param"] : new Dictionary<string, Object>());
+        Dictionary<string, Object> servicePost = (wsobject.ContainsKey("post") ? (Dictionary<string, Object>)wsobject["post"] : new Dictionary<string, Object>());
             
-        Dictionary<string, Object> headersXX = (wsobject.ContainsKey("headers") ? (Dictionary<string, Object>)wsobject["headers"] : new Dictionary<string, Object>()); 
+        Dictionary<string, Object> serviceHeaders = (wsobject.ContainsKey("headers") ? (Dictionary<string, Object>)wsobject["headers"] : new Dictionary<string, Object>()); 
 
-        Dictionary<string, string> paramToD = new Dictionary<string, string>();
-        Dictionary<string, string> postDataToD = new Dictionary<string, string>();
+        Dictionary<string, string> paramValues = new Dictionary<string, string>();
+        Dictionary<string, string> postValues = new Dictionary<string, string>();
 
-        Dictionary<string, string> headersD = new Dictionary<string, string>();
+        Dictionary<string, string> headerValues = new Dictionary<string, string>();
         
         
         string currentHost = ((wsobject.ContainsKey("host")) ? (string)wsobject["host"] : "");
-        foreach (string p in paramXX.Keys)
+        foreach (string p in serviceParam.Keys)
         {
             if (param != null && param.ContainsKey(p))
             {
-                paramToD.Add(p, param[p]?.ToString() ?? "");
+                paramValues.Add(p, param[p]?.ToString() ?? "");
             }
             else
             {
-                if (paramXX[p] != null)
+                if (serviceParam[p] != null)
                 {
-                    paramToD.Add(p, paramXX[p]?.ToString() ?? "");
+                    paramValues.Add(p, serviceParam[p]?.ToString() ?? "");
                 }
             }
         }
-        foreach (string p in postDataXX.Keys)
+        foreach (string p in servicePost.Keys)
         {
             if (postData!=null && postData.ContainsKey(p))
             {
-                postDataToD.Add(p, postData[p]?.ToString() ?? "");
+                postValues.Add(p, postData[p]?.ToString() ?? "");
             }
             else
             {
-                if (postDataXX[p] != null)
+                if (servicePost[p] != null)
                 {
-                    postDataToD.Add(p, postDataXX[p]?.ToString() ?? "");
+                    postValues.Add(p, servicePost[p]?.ToString() ?? "");
                 }
             }
         }
@@ -144,19 +144,19 @@ class WebService
         {
             foreach (string p in postData.Keys)
             {
-                if (!postDataToD.ContainsKey(p))
-                    postDataToD.Add(p, postData[p]?.ToString() ?? "");
+                if (!postValues.ContainsKey(p))
+                    postValues.Add(p, postData[p]?.ToString() ?? "");
             }
         }
-        foreach (string p in headersXX.Keys)
+        foreach (string p in serviceHeaders.Keys)
         {
-            if (headersXX[p] != null)
+            if (serviceHeaders[p] != null)
             {
-                headersD.Add(p, headersXX[p]?.ToString() ?? "");
+                headerValues.Add(p, serviceHeaders[p]?.ToString() ?? "");
             }
         }
  
-        requestWebS(path, currentHost, method, paramToD, postDataToD, headersD, sel, selInfo, selError);
+        requestWebS(path, currentHost, method, paramValues, postValues, headerValues, sel, selInfo, selError);
     }
     
     
@@ -205,7 +205,7 @@ class WebService
             var content = param == null ? "NULL" : param?.ToString() ?? "";
             var headersC = headers == null ? "NULL" : headers.ToString() ?? ""; 
 
-            HttpResponseMessage httpPost = null;
+            HttpResponseMessage httpResponse = null;
             Utils.log("WebService ", "getRequestWithParam \n Url: " + requestUri + " \n Method: " + method + " \n Post: " + content + " \n headers: " + headersC);
             Utils.print_r("WebService.headers ", headers, " ");
             if (method == METHOD_POST || method == METHOD_PUT || method == METHOD_DELETE || method== METHOD_PATCH )
@@ -221,9 +221,9 @@ class WebService
                 {
                     foreach (string p in param.Keys)
                     {
-                        string param1val = param[p] ?? "";
+                        string value = param[p] ?? "";
                         
-                        postContent = postContent + andstr + p + equalstr + param1val;
+                        postContent = postContent + andstr + p + equalstr + value;
 
                         andstr = "&";
                     }
@@ -248,18 +248,18 @@ class WebService
                     {
                         var isfile = Regex.Match(p, "uploadfile_", RegexOptions.IgnoreCase).Success;
                          
-                        string param1val = param[p] ?? "";
+                        string value = param[p] ?? "";
 
                         if (selInfo != null && selInfo.ContainsKey("uploadfile_" + p))
                         {
                             isfile = true;
-                            param1val = selInfo["uploadfile_" + p]?.ToString() ?? "";
-                            Utils.log("WebService isFileUploaded", param1val ?? "");
+                            value = selInfo["uploadfile_" + p]?.ToString() ?? "";
+                            Utils.log("WebService isFileUploaded", value ?? "");
                         }
                         if (isfile)
                         {
-                            ByteArrayContent contentfile = new ByteArrayContent(File.ReadAllBytes(param1val));
-                            string filename = Utils.fileNameFromPath(param1val);
+                            ByteArrayContent contentfile = new ByteArrayContent(File.ReadAllBytes(value));
+                            string filename = Utils.fileNameFromPath(value);
                             multiForm.Add(contentfile, p, filename);
 
                         }
@@ -267,52 +267,52 @@ class WebService
                         {
                             if (p == "__ContentJson")
                             {
-                                Utils.log("WebService __ContentJson", param1val ?? "");
-                                stringContent = new StringContent(param1val, Encoding.GetEncoding(ResultEncoding), "application/json");
+                                Utils.log("WebService __ContentJson", value ?? "");
+                                stringContent = new StringContent(value, Encoding.GetEncoding(ResultEncoding), "application/json");
                             }
                             if (p == "__File")
                             {
-                                Utils.log("WebService __File", param1val ?? "");
-                                fileContent = new ByteArrayContent(File.ReadAllBytes(param1val));
+                                Utils.log("WebService __File", value ?? "");
+                                fileContent = new ByteArrayContent(File.ReadAllBytes(value));
                             }
-                            var file = new StringContent(param1val);
-                            multiForm.Add(file, p);
+                            var fieldContent = new StringContent(value);
+                            multiForm.Add(fieldContent, p);
                         }
                     }
 
 
-                        httpPost = null;
+                        httpResponse = null;
                     if (stringContent !=null)
                     {
                         Utils.print_r("WebService.httpclient:", httpClient, "");
                         Utils.print_r("WebService _ContentJson PRE-ASYNC httppost contents", stringContent, "");
-                        httpPost = await httpClient.PostAsync(requestUri, stringContent);
+                        httpResponse = await httpClient.PostAsync(requestUri, stringContent);
                     }
                     else if(fileContent !=null)
                     {
                         Utils.print_r("WebService.httpclient:", httpClient, "");
                         Utils.print_r("WebService _FileContent PRE-ASYNC httppost contents", fileContent, "");
-                        httpPost = await httpClient.PostAsync(requestUri, fileContent);
+                        httpResponse = await httpClient.PostAsync(requestUri, fileContent);
                     }
                     else
                     { 
                         Utils.log("WebService multiFormRequest PRE-ASYNC httppost contents", multiForm + "");
-                        httpPost = await httpClient.PostAsync(requestUri, multiForm);
+                        httpResponse = await httpClient.PostAsync(requestUri, multiForm);
                     }
 
                     
-                    Utils.log("WebService taskHttp", httpPost + "");
+                    Utils.log("WebService taskHttp", httpResponse + "");
                 }
                 else if (isFormEncode)
                 {
                 
                     FormUrlEncodedContent formlist = new FormUrlEncodedContent(param);
                     Utils.log("WebService PRE-ASYNC httppost contents", formlist + "");
-                    httpPost = await httpClient.PostAsync(requestUri, formlist);
+                    httpResponse = await httpClient.PostAsync(requestUri, formlist);
                 } else {
-                    StringContent content2 = new StringContent(postContent, Encoding.GetEncoding(ResultEncoding));
-                    Utils.log("WebService PRE-ASYNC httppost contents", content2 + "");
-                    httpPost = await httpClient.PostAsync(requestUri, content2);
+                    StringContent bodyContent = new StringContent(postContent, Encoding.GetEncoding(ResultEncoding));
+                    Utils.log("WebService PRE-ASYNC httppost contents", bodyContent + "");
+                    httpResponse = await httpClient.PostAsync(requestUri, bodyContent);
                 }
             }
             else if (method == METHOD_GET)
@@ -324,8 +324,8 @@ class WebService
                 {
                     foreach (string p in param.Keys)
                     {
-                        string param1val = param[p];
-                        getContent = getContent + init + p + equalstr + param1val;
+                        string value = param[p];
+                        getContent = getContent + init + p + equalstr + value;
 
                         init = "&";
                     }
@@ -339,14 +339,14 @@ class WebService
                         httpClient.DefaultRequestHeaders.Add(p, headers[p]);
                     }
 
-                httpPost = await httpClient.GetAsync(requestUri);
+                httpResponse = await httpClient.GetAsync(requestUri);
             }
             
-            if(httpPost!=null)
+            if(httpResponse!=null)
             {
-                int codeStatus = (int)httpPost.StatusCode;
-                var httpResultContent = await httpPost.Content.ReadAsByteArrayAsync();
-                httpPost.Dispose();
+                int codeStatus = (int)httpResponse.StatusCode;
+                var httpResultContent = await httpResponse.Content.ReadAsByteArrayAsync();
+                httpResponse.Dispose();
                 string httpResult = Encoding.GetEncoding(ResultEncoding).GetString(httpResultContent, 0, httpResultContent.Length);
 
                 Utils.log("WebService.responseString SUCCESS (" + codeStatus + ")", httpResult);

@@ -88,9 +88,9 @@ public class WebViewPage
         return "assets." + _file + ".html";
     }
     
-    public void initWebView(string naspace, string fileName, string url=null)
+    public void initWebView(string namespaceStr, string fileName, string url=null)
     {
-        setResourcePath(naspace);
+        setResourcePath(namespaceStr);
 
         if (useForm){ 
             if (formwebView == null){
@@ -227,15 +227,15 @@ public class WebViewPage
     string file_content = "";
 
     Utils.log("getHtmlFile.file", file);
-    var assM = typeof(WebViewPage).GetTypeInfo().Assembly;      
+    var assembly = typeof(WebViewPage).GetTypeInfo().Assembly;      
 
     try{
 
         Utils.log("stream.getHtmlFile.file", resourcePrefix + file);
-        Stream streamf = assM.GetManifestResourceStream(resourcePrefix + file);
-        using (var readerf = new StreamReader(streamf))
+        Stream stream = assembly.GetManifestResourceStream(resourcePrefix + file);
+        using (var reader = new StreamReader(stream))
         {
-            file_content = readerf.ReadToEnd();
+            file_content = reader.ReadToEnd();
         }
     }catch(Exception e) {
           Utils.log("getHtmlFile.Exception", e);
@@ -692,10 +692,10 @@ public class WebViewPage
     }
     public  bool detectAndPerformSelectorFromJavascript(string url)
     {
-        var seletorFunc = url.Replace(SCHEMA_CALL_OBJ_C + ":", "");
-        log("detectAndPerformSelectorFromJavascript ", "seletorFunc " + seletorFunc);
+        var selectorFunc = url.Replace(SCHEMA_CALL_OBJ_C + ":", "");
+        log("detectAndPerformSelectorFromJavascript ", "selectorFunc " + selectorFunc);
 
-            var sepFunctionParam = seletorFunc.Split('?');
+            var sepFunctionParam = selectorFunc.Split('?');
             log("detectAndPerformSelectorFromJavascript ", "sepFunctionParam " + sepFunctionParam);
 
             if (sepFunctionParam != null && sepFunctionParam.Length > 1)
@@ -704,7 +704,7 @@ public class WebViewPage
                 var functionParam = sepFunctionParam[1];
                 log("detectAndPerformSelectorFromJavascript ", "paramsClear " + functionParam);
 
-                functionParam = seletorFunc.Replace(sepFunctionParam[0] + "?", "");
+                functionParam = selectorFunc.Replace(sepFunctionParam[0] + "?", "");
                 log("detectAndPerformSelectorFromJavascript ", "paramsClear " + functionParam);
 
                 functionParam = Utils.stringByDecodingURLFormat(functionParam);

@@ -305,8 +305,8 @@ namespace telteBex
         /// </summary>
         public static List<Dictionary<string, Object>> getPageViewComponents(string _key)
         {
-            var r1 = new List<Dictionary<string, object>>();
-            var r2 = new List<Dictionary<string, object>>() {
+            var baseComponents = new List<Dictionary<string, object>>();
+            var loginComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseLoginView" },
                    {"Delegate", "delegate"},
@@ -314,7 +314,7 @@ namespace telteBex
                  }
             };
             // Same as the login entry plus AbsBg.
-            var r3 = new List<Dictionary<string, object>>() {
+            var loginStartComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseLoginView" },
                    {"Delegate", "delegate"},
@@ -323,7 +323,7 @@ namespace telteBex
                  }
             };
 
-            var r4 = new List<Dictionary<string, object>>() {
+            var recoveryComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseRecoveryView" },
                    {"Delegate", "delegate"},
@@ -331,7 +331,7 @@ namespace telteBex
                  }
             };
 
-            var r5 = new List<Dictionary<string, object>>() {
+            var signinComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseSignInView" },
                    {"Delegate", "delegate"},
@@ -340,7 +340,7 @@ namespace telteBex
             };
 
             // newuser and user share the same component and Key; only isNewUser tells them apart.
-            var r6 = new List<Dictionary<string, object>>() {
+            var newUserComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseUserView" },
                    {"Delegate", "delegate"},
@@ -350,7 +350,7 @@ namespace telteBex
                  }
             };
 
-            var r7 = new List<Dictionary<string, object>>() {
+            var userComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseUserView" },
                    {"Delegate", "delegate"},
@@ -359,7 +359,7 @@ namespace telteBex
                  }
             };
 
-            var r8 = new List<Dictionary<string, object>>() {
+            var noticeUserComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseContactView" },
                    {"Delegate", "delegate"},
@@ -368,7 +368,7 @@ namespace telteBex
                  }
             };
 
-            var r9 = new List<Dictionary<string, object>>() {
+            var contactsComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseContactView" },
                    {"Delegate", "delegate"},
@@ -376,7 +376,7 @@ namespace telteBex
                  }
             };
 
-            var r10 = new List<Dictionary<string, object>>() {
+            var resetPasswordComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseUserView" },
                    {"Delegate", "delegate"},
@@ -385,7 +385,7 @@ namespace telteBex
                  }
             };
 
-            var r11 = new List<Dictionary<string, object>>() {
+            var preferencesComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseUserView" },
                    {"Delegate", "delegate"},
@@ -394,7 +394,7 @@ namespace telteBex
                  }
             };
 
-            var r12 = new List<Dictionary<string, object>>() {
+            var notificationComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseListView" },
                    {"Delegate", "delegate"},
@@ -408,7 +408,7 @@ namespace telteBex
 
             // home and favorites have identical definitions, including Key "NewsView", so both
             // resolve to the same component key.
-            var r13 = new List<Dictionary<string, object>>() {
+            var homeComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseListView" },
                    {"Delegate", "delegate"},
@@ -420,7 +420,7 @@ namespace telteBex
                  }
             };
 
-            var r14 = new List<Dictionary<string, object>>() {
+            var favoritesComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseListView" },
                    {"Delegate", "delegate"},
@@ -434,7 +434,7 @@ namespace telteBex
 
             // Menu labels pass through LangApp.l on every call, so they follow the language active
             // at that moment. The Items order is the menu order.
-            var r15 = new List<Dictionary<string, object>>() {
+            var profileComponents = new List<Dictionary<string, object>>() {
                 new Dictionary<string, object>(){
                    {"Component", "BaseMenuView" },
                    {"Delegate", "delegate"},
@@ -455,36 +455,36 @@ namespace telteBex
 
             // The drive pages get empty component lists. Their settings in getPageViewObject use
             // the web view instead.
-            var r16 = new List<Dictionary<string, object>>(){};
+            var driveHomeComponents = new List<Dictionary<string, object>>(){};
 
-            var r17 = new List<Dictionary<string, object>>(){};
+            var driveAddComponents = new List<Dictionary<string, object>>(){};
 
-            var r18 = new List<Dictionary<string, object>>(){};
+            var driveTripComponents = new List<Dictionary<string, object>>(){};
 
             
             // Keys are the page names callers pass in. An entry must be a List of dictionaries, or
             // the cast below throws.
             var ret = new Dictionary<string, object>()
             {
-                { "base", r1 },
-                { "login", r2 },
-                { "loginstart", r3 },
-                { "recovery", r4 },
-                { "signin", r5 },
-                { "newuser", r6 },
-                { "user", r7 },
-                { "noticeuser", r8 },
-                { "contacts", r9 },
-                { "resetpassword", r10 },
-                { "preferences", r11 },
-                { "notification", r12 },
-                { "home", r13 },
-                { "favorites", r14 },
-                { "profilo", r15 },
+                { "base", baseComponents },
+                { "login", loginComponents },
+                { "loginstart", loginStartComponents },
+                { "recovery", recoveryComponents },
+                { "signin", signinComponents },
+                { "newuser", newUserComponents },
+                { "user", userComponents },
+                { "noticeuser", noticeUserComponents },
+                { "contacts", contactsComponents },
+                { "resetpassword", resetPasswordComponents },
+                { "preferences", preferencesComponents },
+                { "notification", notificationComponents },
+                { "home", homeComponents },
+                { "favorites", favoritesComponents },
+                { "profilo", profileComponents },
 
-                { "drivehome", r16 },
-                { "driveadd", r17 },
-                { "drivetrip", r18 }
+                { "drivehome", driveHomeComponents },
+                { "driveadd", driveAddComponents },
+                { "drivetrip", driveTripComponents }
             };
             if (ret.ContainsKey(_key))
             {

@@ -61,18 +61,18 @@ namespace telteBex.page
         }
 
         //set current tab child selected
-        public void setTabCurrent(int ed = 0)
+        public void setTabCurrent(int index = 0)
         {
-            CurrentPage = this.Children[ed];
+            CurrentPage = this.Children[index];
         }
         
         //send javascript current page
-        public void sendOnTabCurrent(string ed)
+        public void sendOnTabCurrent(string script)
         {   
             Xamarin.Forms.Page p = getCurrentPage();
             if(p is SimplePage)
             {
-                ((SimplePage)p).vp.baseWebView.runJs(ed ?? ""); 
+                ((SimplePage)p).vp.baseWebView.runJs(script ?? ""); 
             }
              
         }
